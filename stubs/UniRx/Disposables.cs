@@ -1,0 +1,15 @@
+// Stand-in for UniRx's AddTo: a subscription ends when its object is destroyed.
+using System;
+using UnityEngine;
+
+namespace UniRx
+{
+    public static class DisposableExtensions
+    {
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        {
+            component.gameObject.disposeOnDestroy.Add(disposable);
+            return disposable;
+        }
+    }
+}

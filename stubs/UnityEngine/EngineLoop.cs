@@ -1,0 +1,47 @@
+// Stand-in for Unity's player loop: the one stand-in-only API. Tick plays one frame, Pause plays the application losing or regaining focus.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Reactive.Concurrency;
+
+namespace UnityEngine
+{
+    public static class EngineLoop
+    {
+        /// <summary>The frame clock that UniRx's timers run on.</summary>
+        public static readonly HistoricalScheduler Clock = new HistoricalScheduler(DateTimeOffset.UnixEpoch);
+        internal static event Action FrameEnded;
+        internal static event Action<bool> Paused;
+
+        public static void Tick(float deltaTime)
+        {
+            Time.deltaTime = deltaTime;
+            Time.time += deltaTime;
+            Time.frameCount++;
+            var behaviours = Live().ToList();
+            foreach (MonoBehaviour b in behaviours.Where(b => !b.started))
+            {
+                b.started = true;
+                Call(b, "Start");
+            }
+            foreach (MonoBehaviour b in behaviours.Where(b => b && b.started))
+                Call(b, "Update");
+            FrameEnded?.Invoke();
+            Clock.AdvanceTo(DateTimeOffset.UnixEpoch.AddSeconds(Time.time));
+        }
+
+        public static void Pause(bool paused) => Paused?.Invoke(paused);
+
+        static System.Collections.Generic.IEnumerable<MonoBehaviour> Live() =>
+            GameObject.all.ToList().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>().Where(b => b.enabled).ToList());
+
+        internal static void Call(MonoBehaviour b, string message)
+        {
+            for (Type t = b.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                MethodInfo m = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (m != null) { m.Invoke(b, null); return; }
+            }
+        }
+    }
+}
