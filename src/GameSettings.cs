@@ -63,9 +63,7 @@ public class GameSettings : BaseSettings
 	}
 
 	public bool IsDebug {
-		// Returns true regardless of DebugBuild, so code reading IsDebug never follows the remote
-		// flag.
-		get { return true; }
+		get { return DebugBuild; }
 	}
 
     public string UnityAdsAppId
@@ -135,10 +133,14 @@ public class GameSettings : BaseSettings
 	}
 
 	/// <summary>
-	/// Returns the Android value on every platform; the iOS field is only exposed directly.
+	/// The iOS value on iOS, the Android value elsewhere.
 	/// </summary>
 	public string MinimumSupportedVersion {
+#if UNITY_IOS
+		get { return MinimumSupportedVersionIos; }
+#else
 		get { return MinimumSupportedVersionAndroid; }
+#endif
 	}
 
 
@@ -420,6 +422,7 @@ public class GameSettings : BaseSettings
 		settings.MiniGoalCoinMultiplierAmount = JSONExtracting.asFloat(j, "MiniGoalCoinMultiplierAmount", () => defaults.MiniGoalCoinMultiplierAmount);
 
 		settings.CloudSyncUrl = JSONExtracting.asString(j, "CloudSyncUrl", () => defaults.CloudSyncUrl);
+		settings.TimeServiceUrl = JSONExtracting.asString(j, "TimeServiceUrl", () => defaults.TimeServiceUrl);
 		settings.SaveThrottleSeconds = JSONExtracting.asInt(j, "SaveThrottleSeconds", () => defaults.SaveThrottleSeconds);
 		settings.FacebookAppId = JSONExtracting.asString(j, "FacebookAppId", () => defaults.FacebookAppId);
 
@@ -436,10 +439,8 @@ public class GameSettings : BaseSettings
 		settings.StagesInNormalLevels = JSONExtracting.asInt(j, "StagesInNormalLevels", () => defaults.StagesInNormalLevels);
 		settings.TutorialGemRewardAmount = JSONExtracting.asInt(j, "TutorialGemRewardAmount", () => defaults.TutorialGemRewardAmount);
 
-		// The JSON keys carry a "PerTier" suffix the field names lack, so a remote document must
-		// use the suffixed keys; the unsuffixed names are ignored here and the default stays.
-		settings.DisplayedGlobalLeaderboardEntries = JSONExtracting.asInt(j, "DisplayedGlobalLeaderboardEntriesPerTier", () => defaults.DisplayedGlobalLeaderboardEntries);
-		settings.DisplayedFriendLeaderboardEntries = JSONExtracting.asInt(j, "DisplayedFriendLeaderboardEntriesPerTier", () => defaults.DisplayedFriendLeaderboardEntries);
+		settings.DisplayedGlobalLeaderboardEntries = JSONExtracting.asInt(j, "DisplayedGlobalLeaderboardEntries", () => defaults.DisplayedGlobalLeaderboardEntries);
+		settings.DisplayedFriendLeaderboardEntries = JSONExtracting.asInt(j, "DisplayedFriendLeaderboardEntries", () => defaults.DisplayedFriendLeaderboardEntries);
 
 		// Segments are read from the keys of a JSON object, not from array items; an array or a
 		// value under this key yields its key list rather than its contents.

@@ -11,6 +11,9 @@ public class PerformanceManager : MonoBehaviour {
 
 	void Start () 
     {
+        frameRateService.Status
+            .Subscribe(AdjustEnabledRenderersByPerformance)
+            .AddTo(this);
 	}
 
     /// <summary>

@@ -17,12 +17,65 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public static Vector3 one => new Vector3(1, 1, 1);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator *(Vector3 a, float k) => new Vector3(a.x * k, a.y * k, a.z * k);
+
+        /// <summary>Turns from a towards b about the origin, easing the length between theirs.</summary>
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float la = a.magnitude, lb = b.magnitude;
+            if (la == 0 || lb == 0) return a + (b - a) * t;
+            double dot = Math.Max(-1, Math.Min(1, (a.x * b.x + a.y * b.y + a.z * b.z) / (la * lb)));
+            double angle = Math.Acos(dot);
+            Vector3 ua = a * (1 / la), ub = b * (1 / lb);
+            Vector3 dir = angle < 1e-5 ? ua + (ub - ua) * t
+                : ua * (float)(Math.Sin((1 - t) * angle) / Math.Sin(angle)) + ub * (float)(Math.Sin(t * angle) / Math.Sin(angle));
+            return dir * (1 / Math.Max(dir.magnitude, 1e-6f)) * (la + (lb - la) * t);
+        }
     }
 
     public static class Mathf
     {
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    }
+
+    public static class Application
+    {
+        public static string identifier = "com.example.streamer";
+    }
+
+    /// <summary>Touches of the current frame, given by EngineLoop.Tick.</summary>
+    public static class Input
+    {
+        public static int touchCount { get; internal set; }
+    }
+
+    public class Sprite : Object { }
+
+    public class TextAsset : Object
+    {
+        public string text;
+    }
+
+    /// <summary>Loads what lies in src/Resources, copied beside the assembly: a .prefab file is a blank
+    /// object of its name, any other file a TextAsset. A missing path gives null.</summary>
+    public static class Resources
+    {
+        static readonly System.Collections.Generic.Dictionary<string, Object> loaded = new System.Collections.Generic.Dictionary<string, Object>();
+
+        public static Object Load(string path)
+        {
+            if (loaded.TryGetValue(path, out Object asset)) return asset;
+            string dir = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
+            string file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(path) + ".*").FirstOrDefault() : null;
+            if (file == null) return null;
+            asset = file.EndsWith(".prefab") ? new GameObject(Path.GetFileName(path), false)
+                : new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(file) };
+            return loaded[path] = asset;
+        }
     }
 
     public static class Time

@@ -13,8 +13,10 @@ namespace UnityEngine
         internal static event Action FrameEnded;
         internal static event Action<bool> Paused;
 
-        public static void Tick(float deltaTime)
+        /// <summary>Plays one frame; taps are the touches that begin in it.</summary>
+        public static void Tick(float deltaTime, int taps = 0)
         {
+            Input.touchCount = taps;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             Time.frameCount++;
@@ -26,6 +28,8 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour b in behaviours.Where(b => b && b.started))
                 Call(b, "Update");
+            foreach (ParticleSystem ps in GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<ParticleSystem>()).ToList())
+                ps.Simulate(deltaTime);
             FrameEnded?.Invoke();
             Clock.AdvanceTo(DateTimeOffset.UnixEpoch.AddSeconds(Time.time));
         }

@@ -60,7 +60,7 @@ namespace UnityEngine
         {
             for (; type != typeof(Component) && type != null; type = type.BaseType)
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly)
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
                         yield return f;
         }
 
@@ -93,12 +93,15 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         public Transform transform { get; }
 
-        public GameObject(string name = "GameObject")
+        public GameObject(string name = "GameObject") : this(name, true) { }
+
+        /// <summary>An object outside the scene, such as a loaded resource, is not in the frame loop.</summary>
+        internal GameObject(string name, bool inScene)
         {
             this.name = name;
             transform = new RectTransform();
             Attach(transform);
-            all.Add(this);
+            if (inScene) all.Add(this);
         }
 
         public GameObject gameObject => this;
@@ -131,6 +134,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Tree().SelectMany(g => g.components.OfType<T>()).ToArray();
 

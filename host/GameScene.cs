@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Zenject;
+
+/// <summary>
+/// The scene as Unity would hold it: the game's MonoBehaviours on their objects, with their serialized
+/// references, and the SceneContext that runs GameInstaller. Prefabs lie under an inactive holder.
+/// </summary>
+public class GameScene : IDisposable
+{
+    public readonly GameObject Root = new GameObject("Root");
+    public readonly GameObject Prefabs = new GameObject("Prefabs");
+    public readonly SceneContext Context;
+
+    public GameScene(GameSettings settings = null)
+    {
+        Prefabs.SetActive(false);
+
+        GameObject camera = Node("Main Camera", Root);
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<Camera_SetOrthoSize>().zoomOutCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+
+        GameObject hud = Node("Hud", Root);
+        Opener(Node("WardrobeControls", hud), true, Menu.Wardrobe);
+        Opener(Node("StreamControls", hud), false, Menu.Wardrobe);
+
+        Node("PerformanceManager", Root).AddComponent<PerformanceManager>().optionalObjects =
+            new List<GameObject> { Node("CrowdLights", Root), Node("ConfettiFx", Root) };
+
+        var flights = Set(Node("CollectFlights", hud).AddComponent<SlerpManager>(),
+            ("iconPrefab", Node("LikeIcon", Prefabs)), ("hudTarget", Node("LikesCounter", hud, new Vector3(0, 8, 0)).transform));
+        var collectSound = Node("CollectSound", Root).AddComponent<ToolkitClip>();
+        collectSound.clipName = "Collect";
+        GameObject likeStream = Node("LikeStream", Root);
+        var particles = likeStream.AddComponent<ParticleSystem>();
+        particles.startSpeed = new ParticleSystem.MinMaxCurve { constantMin = 0.5f, constantMax = 1.5f };
+        particles.rateOverTime = 1;
+        particles.trigger.SetCollider(0, Node("TapCollector", Root, new Vector3(0, 3, 0)).AddComponent<SphereCollider>());
+        Set(likeStream.AddComponent<ParticleCollector>(), ("ps", particles), ("slerp", flights), ("audioClip", collectSound));
+
+        GameObject context = Node("SceneContext", Root);
+        var installer = Set(context.AddComponent<GameInstaller>(), ("root", Root));
+        installer.settings = settings ?? new GameSettings();
+        Context = context.AddComponent<SceneContext>();
+        Context.Installers.Add(installer);
+        Context.Run();
+    }
+
+    public T Get<T>() => Context.Container.Resolve<T>();
+
+    /// <summary>The active scene object of that name.</summary>
+    public GameObject Find(string name) =>
+        Root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+
+    public void Dispose()
+    {
+        UnityEngine.Object.Destroy(Root);
+        UnityEngine.Object.Destroy(Prefabs);
+    }
+
+    static GameObject Node(string name, GameObject parent, Vector3 position = default)
+    {
+        var node = new GameObject(name);
+        node.transform.SetParent(parent.transform, false);
+        node.transform.position = position;
+        return node;
+    }
+
+    static void Opener(GameObject node, bool activeWhenOpen, params Menu[] menus)
+    {
+        var opener = node.AddComponent<ParentMenuOpener>();
+        opener.menus = menus;
+        opener.activeWhenOpen = activeWhenOpen;
+    }
+
+    /// <summary>Fills serialized fields, as the scene file does.</summary>
+    static T Set<T>(T component, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields)
+            typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
+        return component;
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using Big;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays the game from typed commands, one a line, and prints what changed: UI texts, objects shown or
+/// hidden, player values and sounds.
+/// </summary>
+public static class Program
+{
+    static GameScene scene;
+    static readonly Dictionary<object, string> seen = new Dictionary<object, string>();
+
+    public static int Main()
+    {
+        scene = new GameScene();
+        var player = scene.Get<PlayerData>();
+        AudioController.Instance.Played.Subscribe(e => Console.WriteLine("sound " + e.Name));
+        Report(false);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            try { Run(words, player); }
+            catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); }
+            Report(true);
+        }
+        scene.Dispose();
+        return 0;
+    }
+
+    static void Run(string[] w, PlayerData player)
+    {
+        switch (w[0])
+        {
+            case "wait":
+                float seconds = Number(w[1]), fps = w.Length > 2 ? Number(w[2]) : 60;
+                for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds * fps)); i++) EngineLoop.Tick(1 / fps);
+                break;
+            case "tap":
+                EngineLoop.Tick(1 / 60f, w.Length > 1 ? int.Parse(w[1]) : 1);
+                break;
+            case "click":
+                var button = scene.Root.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == w[1] && b.gameObject.activeInHierarchy);
+                if (button == null) Console.WriteLine("no button " + w[1] + " on screen");
+                else if (button.interactable) button.onClick.Invoke();
+                break;
+            case "open":
+                scene.Get<UIState>().OpenMenu((Menu)Enum.Parse(typeof(Menu), w[1]));
+                break;
+            case "show":
+            case "hide":
+                var node = scene.Find(w[1]);
+                if (node == null) Console.WriteLine("no object " + w[1]);
+                else node.SetActive(w[0] == "show");
+                break;
+            case "pause":
+            case "resume":
+                EngineLoop.Pause(w[0] == "pause");
+                break;
+            case "set":
+                SetValue(player, w[1].Split('.'), string.Join(" ", w.Skip(2)));
+                break;
+            default:
+                Console.WriteLine("commands: wait S [FPS], tap N, click NAME, open MENU, show NAME, hide NAME, pause, resume, set FIELD VALUE");
+                break;
+        }
+    }
+
+    static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+    /// <summary>Sets a PlayerData value by path (Level.LevelNumber, Avatar.DisplayName, PrestigesDone...).</summary>
+    static void SetValue(object target, string[] path, string text)
+    {
+        FieldInfo field = target.GetType().GetField(path[0]) ?? throw new ArgumentException("no field " + path[0]);
+        object value = field.GetValue(target);
+        if (path.Length > 1) { SetValue(value, path.Skip(1).ToArray(), text); return; }
+        PropertyInfo reactive = value?.GetType().GetProperty("Value");
+        Type type = reactive?.PropertyType ?? field.FieldType;
+        object parsed = type == typeof(BigDouble) ? new BigDouble(double.Parse(text, CultureInfo.InvariantCulture))
+            : type.IsEnum ? Enum.Parse(type, text, true)
+            : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        if (reactive != null) reactive.SetValue(value, parsed);
+        else field.SetValue(target, parsed);
+    }
+
+    static void Report(bool print)
+    {
+        var now = new List<(object key, string label, string value)>();
+        foreach (Transform t in scene.Root.GetComponentsInChildren<Transform>())
+        {
+            now.Add((t, t.name, t.gameObject.activeInHierarchy ? "shown" : "hidden"));
+            foreach (Text text in t.gameObject.GetComponents<Text>()) now.Add((text, t.name, '"' + text.text + '"'));
+        }
+        var player = scene.Get<PlayerData>();
+        foreach (FieldInfo f in typeof(PlayerData).GetFields().Concat(typeof(Level).GetFields()))
+        {
+            object owner = f.DeclaringType == typeof(Level) ? player.Level : player;
+            PropertyInfo reactive = f.GetValue(owner)?.GetType().GetProperty("Value");
+            if (reactive != null) now.Add((f, "player." + f.Name, Convert.ToString(reactive.GetValue(f.GetValue(owner)), CultureInfo.InvariantCulture)));
+        }
+        foreach (var (key, label, value) in now)
+        {
+            if (print && (!seen.TryGetValue(key, out string before) || before != value)) Console.WriteLine(label + ": " + value);
+            seen[key] = value;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// The state of one agent.
+/// </summary>
+public class AgentState {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// A Facebook friend known to the profile.
+/// </summary>
+public class FBPlayer {
+}

@@ -1,0 +1,4 @@
+public enum FrameRateStatus {
+    NORMAL,
+    LOW
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// The state of one player goal.
+/// </summary>
+public class PlayerGoalState {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// One prestige in the player's history.
+/// </summary>
+public class PrestigeEpisode {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// The state of one tap skill.
+/// </summary>
+public class SkillState {
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// The state of one ad boost slot.
+/// </summary>
+public class SlotState {
+}
