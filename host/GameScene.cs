@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 /// <summary>
@@ -42,6 +43,8 @@ public class GameScene : IDisposable
         particles.trigger.SetCollider(0, Node("TapCollector", Root, new Vector3(0, 3, 0)).AddComponent<SphereCollider>());
         Set(likeStream.AddComponent<ParticleCollector>(), ("ps", particles), ("slerp", flights), ("audioClip", collectSound));
 
+        BuildLeaderboards(hud);
+
         GameObject context = Node("SceneContext", Root);
         var installer = Set(context.AddComponent<GameInstaller>(), ("root", Root));
         installer.settings = settings ?? new GameSettings();
@@ -49,6 +52,45 @@ public class GameScene : IDisposable
         Context.Installers.Add(installer);
         Context.Run();
     }
+
+    void BuildLeaderboards(GameObject hud)
+    {
+        GameObject row = Node("LeaderboardRow", Prefabs);
+        Set(row.AddComponent<LeaderboardItem>(),
+            ("LoadingOverlay", Node("LoadingOverlay", row)), ("Rank", Label("Rank", row)), ("PlayerName", Label("PlayerName", row)),
+            ("FollowerAmount", Label("FollowerAmount", row)), ("TierParent", Node("TierParent", row).transform),
+            ("AvatarParent", Node("AvatarParent", row).transform), ("ProfileImage", Node("ProfileImage", row).AddComponent<Image>()),
+            ("ShowAvatarButton", Node("ShowAvatarButton", row).AddComponent<Button>()), ("BgColorImage", row.AddComponent<Image>()),
+            ("RankBgImage", Node("RankBg", row).AddComponent<Image>()), ("FbImageNode", Node("FbImage", row)),
+            ("CountryFlagParent", Node("CountryFlagParent", row).transform),
+            ("Color1st", new Color(1, 0.84f, 0)), ("Bg1st", new Sprite { name = "Bg1st" }),
+            ("Color2nd", new Color(0.75f, 0.75f, 0.75f)), ("Bg2nd", new Sprite { name = "Bg2nd" }),
+            ("Color3rd", new Color(0.8f, 0.5f, 0.2f)), ("Bg3rd", new Sprite { name = "Bg3rd" }),
+            ("ColorYou", new Color(0.3f, 0.7f, 1)), ("BgYou", new Sprite { name = "BgYou" }),
+            ("ColorDefault", Color.white), ("BgDefault", new Sprite { name = "BgDefault" }));
+        row.transform.Find("FbImage").gameObject.SetActive(false);
+        row.transform.Find("ShowAvatarButton").GetComponent<Button>().interactable = false;
+        GameObject male = Node("MaleAvatar", Prefabs), female = Node("FemaleAvatar", Prefabs);
+        male.AddComponent<LeaderboardAvatarController>();
+        female.AddComponent<LeaderboardAvatarController>();
+
+        GameObject popup = Node("LeaderboardAvatarPopup", hud);
+        var popupManager = Set(popup.AddComponent<LeaderboardAvatarPopupManager>(),
+            ("PlayerName", Label("PopupPlayerName", popup)), ("Tier", Label("PopupTier", popup)),
+            ("AvatarParent", Node("PopupAvatar", popup).transform), ("MaleAvatarPrefab", male), ("FemaleAvatarPrefab", female));
+
+        GameObject global = Node("GlobalLeaderboard", hud), friends = Node("FriendsLeaderboard", hud), pool = Node("LeaderboardPool", Root);
+        Set(Node("Leaderboards", hud).AddComponent<FollowersLeaderboardManager>(),
+            ("LeaderboardGlobalParent", global.transform), ("LeaderboardFriendsParent", friends.transform),
+            ("FemaleItemAvatarPrefab", female), ("MaleItemAvatarPrefab", male), ("LeaderboardSeparator", Node("Separator", Prefabs)),
+            ("LeaderboardItemPrefab", row), ("lbAvatarPopup", popupManager), ("LeaderboardPoolParent", pool.transform),
+            ("LoadingGlobalLeaderboard", Node("LoadingGlobal", global)), ("LoadingFriendLeaderboard", Node("LoadingFriends", friends)));
+        global.SetActive(false);
+        friends.SetActive(false);
+        pool.SetActive(false);
+    }
+
+    static Text Label(string name, GameObject parent) => Node(name, parent).AddComponent<Text>();
 
     public T Get<T>() => Context.Container.Resolve<T>();
 

@@ -65,11 +65,17 @@ public static class Program
             case "resume":
                 EngineLoop.Pause(w[0] == "pause");
                 break;
+            case "login":
+                scene.Get<FacebookService>().LogIn();
+                break;
+            case "logout":
+                scene.Get<FacebookService>().LogOut();
+                break;
             case "set":
                 SetValue(player, w[1].Split('.'), string.Join(" ", w.Skip(2)));
                 break;
             default:
-                Console.WriteLine("commands: wait S [FPS], tap N, click NAME, open MENU, show NAME, hide NAME, pause, resume, set FIELD VALUE");
+                Console.WriteLine("commands: wait S [FPS], tap N, click NAME, open MENU, show NAME, hide NAME, pause, resume, login, logout, set FIELD VALUE");
                 break;
         }
     }
@@ -97,7 +103,8 @@ public static class Program
         foreach (Transform t in scene.Root.GetComponentsInChildren<Transform>())
         {
             now.Add((t, t.name, t.gameObject.activeInHierarchy ? "shown" : "hidden"));
-            foreach (Text text in t.gameObject.GetComponents<Text>()) now.Add((text, t.name, '"' + text.text + '"'));
+            foreach (Text text in t.gameObject.GetComponents<Text>().Where(x => x.gameObject.activeInHierarchy))
+                now.Add((text, t.parent.name + "." + t.name, '"' + text.text + '"'));
         }
         var player = scene.Get<PlayerData>();
         foreach (FieldInfo f in typeof(PlayerData).GetFields().Concat(typeof(Level).GetFields()))
@@ -106,10 +113,16 @@ public static class Program
             PropertyInfo reactive = f.GetValue(owner)?.GetType().GetProperty("Value");
             if (reactive != null) now.Add((f, "player." + f.Name, Convert.ToString(reactive.GetValue(f.GetValue(owner)), CultureInfo.InvariantCulture)));
         }
+        var changed = new HashSet<object>();
         foreach (var (key, label, value) in now)
         {
-            if (print && (!seen.TryGetValue(key, out string before) || before != value)) Console.WriteLine(label + ": " + value);
+            bool known = seen.TryGetValue(key, out string before);
             seen[key] = value;
+            if (!print || before == value || (!known && key is Transform)) continue;
+            changed.Add(key);
+            // An object shown or hidden with its parent is told of once, at the parent.
+            if (key is Transform t && t.parent != null && changed.Contains(t.parent)) continue;
+            Console.WriteLine(label + ": " + value);
         }
     }
 }

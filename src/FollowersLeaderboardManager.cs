@@ -347,16 +347,16 @@ public class FollowersLeaderboardManager : MonoBehaviour
 	/// <summary>
 	/// Global positions 0 to 2 map straight onto the first item types by cast, which assumes those
 	/// enum values line up with positions. The friends list shows no podium styles, and the local
-	/// player always uses the main player style.
+	/// player always uses the YOU style.
 	/// </summary>
 	LeaderboardItem CreateLeaderboardItem(LeaderboardEntry le, Transform container, bool friend = false, bool friendLeaderboard = false){
 		LeaderboardItemType itemType = (le.PlayerId == player.playerId)
-			? LeaderboardItemType.MAINPLAYER
+			? LeaderboardItemType.YOU
 			: (friendLeaderboard 
-				? LeaderboardItemType.REGULAR
+				? LeaderboardItemType.DEFAULT
 				: (le.Position < 3 
 					? (LeaderboardItemType)(le.Position) 
-					: LeaderboardItemType.REGULAR)
+					: LeaderboardItemType.DEFAULT)
 			);
 
 		LeaderboardItem item = GetLeaderboardItemInstance();
@@ -402,7 +402,7 @@ public class FollowersLeaderboardManager : MonoBehaviour
 
 	void SetupAvatar(LeaderboardItem item, PublicPlayerData lbPlayer, int index){
 		// Any gender other than female uses the male prefab.
-		GameObject itemPrefab = lbPlayer.avatar.gender != AvatarGender.FEMALE ?
+		GameObject itemPrefab = lbPlayer.avatar.gender != Avatar.Gender.FEMALE ?
 			MaleItemAvatarPrefab : FemaleItemAvatarPrefab;
 
 		LeaderboardAvatarController lbAvatar = leaderboardService.CreateAvatar(

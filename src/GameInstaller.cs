@@ -23,5 +23,8 @@ public class GameInstaller : MonoInstaller
         Container.BindInterfacesAndSelfTo<TappingService>().AsSingle();
         Container.BindInterfacesAndSelfTo<FrameRateService>().AsSingle();
         Container.BindInterfacesAndSelfTo<OnlineOnlySessionService>().AsSingle();
+        Container.Bind<FacebookService>().AsSingle();
+        Container.Bind<SocialPlatformService>().AsSingle();
+        Container.Bind<FollowersLeaderboardService>().AsSingle();
     }
 }

@@ -114,7 +114,6 @@ public class LeaderboardItem : MonoBehaviour
 
   public void SetAppearanceByType(LeaderboardItemType leaderboardItemType)
   {
-    // LeaderboardItemType values without a case here keep whatever styling the row had before.
     switch (leaderboardItemType)
     {
       case LeaderboardItemType.FIRST:

@@ -45,6 +45,7 @@ namespace UnityEngine
     public static class Application
     {
         public static string identifier = "com.example.streamer";
+        public static string persistentDataPath = Path.Combine(AppContext.BaseDirectory, "persistent");
     }
 
     /// <summary>Touches of the current frame, given by EngineLoop.Tick.</summary>
@@ -54,6 +55,33 @@ namespace UnityEngine
     }
 
     public class Sprite : Object { }
+
+    public struct Color
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
+        public static Color white => new Color(1, 1, 1);
+    }
+
+    public class Texture : Object { }
+
+    /// <summary>Holds an image's bytes; nothing is decoded or drawn.</summary>
+    public class Texture2D : Texture
+    {
+        public int width, height;
+        public byte[] data;
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public bool LoadImage(byte[] bytes) { data = bytes; return bytes.Length > 0; }
+    }
+
+    public class Material : Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, Texture> textures = new System.Collections.Generic.Dictionary<string, Texture>();
+        public Material() { }
+        public Material(Material source) { if (source != null) foreach (var t in source.textures) textures[t.Key] = t.Value; }
+        public void SetTexture(string name, Texture texture) => textures[name] = texture;
+        public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
+    }
 
     public class TextAsset : Object
     {

@@ -21,6 +21,11 @@ namespace UnityEngine
             Time.time += deltaTime;
             Time.frameCount++;
             var behaviours = Live().ToList();
+            foreach (MonoBehaviour b in behaviours.Where(b => !b.awoken))
+            {
+                b.awoken = true;
+                Call(b, "Awake");
+            }
             foreach (MonoBehaviour b in behaviours.Where(b => !b.started))
             {
                 b.started = true;
@@ -32,6 +37,17 @@ namespace UnityEngine
                 ps.Simulate(deltaTime);
             FrameEnded?.Invoke();
             Clock.AdvanceTo(DateTimeOffset.UnixEpoch.AddSeconds(Time.time));
+        }
+
+        /// <summary>Calls Awake once on each active MonoBehaviour of the object.</summary>
+        internal static void Awaken(GameObject g)
+        {
+            if (!g.activeInHierarchy) return;
+            foreach (MonoBehaviour b in g.GetComponentsInChildren<MonoBehaviour>().Where(b => !b.awoken && b.gameObject.activeInHierarchy))
+            {
+                b.awoken = true;
+                Call(b, "Awake");
+            }
         }
 
         public static void Pause(bool paused) => Paused?.Invoke(paused);

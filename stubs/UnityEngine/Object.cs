@@ -10,7 +10,7 @@ namespace UnityEngine
     public class Object
     {
         internal bool destroyed;
-        public string name;
+        public virtual string name { get; set; }
 
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public static bool operator ==(Object a, Object b)
@@ -37,6 +37,7 @@ namespace UnityEngine
             foreach (var pair in map.Where(p => p.Key is Component).ToList())
                 foreach (FieldInfo field in SerializedFields(pair.Key.GetType()))
                     field.SetValue(pair.Value, Remap(field.GetValue(pair.Key), map));
+            EngineLoop.Awaken(copy);
             return (T)map[original];
         }
 
@@ -112,7 +113,10 @@ namespace UnityEngine
             var before = Tree().Where(g => g.activeInHierarchy).ToList();
             activeSelf = value;
             foreach (GameObject g in Tree().Where(g => g.activeInHierarchy && !before.Contains(g)).ToList())
+            {
+                EngineLoop.Awaken(g);
                 g.enabled?.Invoke();
+            }
         }
 
         internal IEnumerable<GameObject> Tree() =>
@@ -121,7 +125,6 @@ namespace UnityEngine
         void Attach(Component c)
         {
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
         }
 
@@ -155,6 +158,7 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
@@ -168,7 +172,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool started;
+        internal bool awoken, started;
     }
 
     public class Transform : Component, IEnumerable

@@ -9,6 +9,13 @@ namespace UnityEngine.UI
         public string text = "";
     }
 
+    public class Image : Behaviour
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public Material material;
+    }
+
     public class Button : Behaviour
     {
         public class ButtonClickedEvent

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using UniRx;
+using UnityEngine;
+using Zenject;
+
+/// <summary>
+/// The player's Facebook login, profile picture and friends.
+/// </summary>
+public class FacebookService {
+    [Inject] private PlayerData player;
+
+    public BoolReactiveProperty IsLoggedToFacebook = new BoolReactiveProperty(false);
+    public ReactiveProperty<Texture> ProfilePicTex = new ReactiveProperty<Texture>();
+
+    /// <summary>
+    /// After login the picture is fetched and the friends' game ids are looked up by their Facebook ids.
+    /// </summary>
+    public void LogIn() {
+        FacebookSignIn.LogIn();
+        ProfilePicTex.Value = FacebookSignIn.ProfilePicture();
+        player.PlayFabToFBIds.Value = GameBackend.PlayerIdsFromFacebookIds(FacebookSignIn.FriendIds());
+        IsLoggedToFacebook.Value = true;
+    }
+
+    public void LogOut() {
+        FacebookSignIn.LogOut();
+        IsLoggedToFacebook.Value = false;
+        ProfilePicTex.Value = null;
+    }
+}
