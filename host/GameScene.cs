@@ -44,6 +44,7 @@ public class GameScene : IDisposable
         Set(likeStream.AddComponent<ParticleCollector>(), ("ps", particles), ("slerp", flights), ("audioClip", collectSound));
 
         BuildLeaderboards(hud);
+        BuildOffers(hud);
 
         GameObject context = Node("SceneContext", Root);
         var installer = Set(context.AddComponent<GameInstaller>(), ("root", Root));
@@ -88,6 +89,41 @@ public class GameScene : IDisposable
         global.SetActive(false);
         friends.SetActive(false);
         pool.SetActive(false);
+    }
+
+    void BuildOffers(GameObject hud)
+    {
+        GameObject button = Node("OfferButton", hud);
+        var popups = new List<UIBundleOfferPopup>();
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject node = Node("BundleOffer" + i, hud);
+            var popup = node.AddComponent<UIBundleOfferPopup>();
+            popup.OfferDescriptionText = Label("Description", node);
+            popup.OfferTimerText = Label("Timer", node);
+            popup.OfferPriceText = Label("Price", node);
+            popup.OldPrice = Node("OldPrice", node);
+            popup.OldPriceText = Label("OldPriceText", popup.OldPrice);
+            popup.BuyButton = Node("Buy" + i, node).AddComponent<Button>();
+            popup.MainRewardNode = Node("MainReward", node).transform;
+            popup.ExtraRewardNodes = Enumerable.Range(1, 3).Select(j => Node("ExtraReward" + j, node).transform).ToArray();
+            popup.NightClubBonus = Node("NightClubBonus", node);
+            popup.GymBonus = Node("GymBonus", node);
+            popup.LocationBonus = Node("LocationBonus", node);
+            popup.GeneralLikeBoostText = Label("GeneralLikeBoost", node);
+            popup.BonusLikeBoostText = Label("BonusLikeBoost", node);
+            popups.Add(popup);
+        }
+        Set(Node("Offers", hud).AddComponent<OfferManager>(),
+            ("OfferMainHUDButton", button), ("OfferTimerHUDText", Label("OfferTimer", button)), ("BundleOfferPopups", popups.ToArray()),
+            ("GemRewardPrefab", RewardPrefab("GemReward")), ("CoinRewardPrefab", RewardPrefab("CoinReward")), ("LikeRewardPrefab", RewardPrefab("LikeReward")));
+    }
+
+    GameObject RewardPrefab(string name)
+    {
+        GameObject prefab = Node(name, Prefabs);
+        Set(prefab.AddComponent<OfferResourceItem>(), ("DescText", Label("Amount", prefab)));
+        return prefab;
     }
 
     static Text Label(string name, GameObject parent) => Node(name, parent).AddComponent<Text>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UniRx;
 
 /// <summary>
@@ -9,12 +10,14 @@ public class Avatar {
     public StringReactiveProperty DisplayName = new StringReactiveProperty("");
     public Gender gender = Gender.MALE;
     public string CountryCode = "";
+    public List<string> EquippedItemIDs = new List<string>();
 
     public Avatar Clone() {
         return new Avatar {
             DisplayName = new StringReactiveProperty(DisplayName.Value),
             gender = gender,
-            CountryCode = CountryCode
+            CountryCode = CountryCode,
+            EquippedItemIDs = new List<string>(EquippedItemIDs)
         };
     }
 }

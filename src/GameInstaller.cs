@@ -26,5 +26,9 @@ public class GameInstaller : MonoInstaller
         Container.Bind<FacebookService>().AsSingle();
         Container.Bind<SocialPlatformService>().AsSingle();
         Container.Bind<FollowersLeaderboardService>().AsSingle();
+        Container.BindInterfacesAndSelfTo<IAPService>().AsSingle();
+        Container.Bind<AvatarAssetManager>().AsSingle();
+        Container.Bind<ClothStarsService>().AsSingle();
+        Container.BindInterfacesAndSelfTo<OfferService>().AsSingle();
     }
 }

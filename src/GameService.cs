@@ -35,7 +35,7 @@ public class GameService : IInitializable {
         return random.Next(min, maxExclusive);
     }
 
-    public static double RandomDouble() {
-        return random.NextDouble();
+    public static double RandomDouble(double min, double max) {
+        return min + random.NextDouble() * (max - min);
     }
 }

@@ -6,9 +6,11 @@ namespace UniRx
 {
     public static class DisposableExtensions
     {
-        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable
+        public static T AddTo<T>(this T disposable, Component component) where T : IDisposable => disposable.AddTo(component.gameObject);
+
+        public static T AddTo<T>(this T disposable, GameObject gameObject) where T : IDisposable
         {
-            component.gameObject.disposeOnDestroy.Add(disposable);
+            gameObject.disposeOnDestroy.Add(disposable);
             return disposable;
         }
     }

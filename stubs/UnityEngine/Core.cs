@@ -38,6 +38,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public static float Max(float a, float b) => a > b ? a : b;
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     }
@@ -52,6 +53,12 @@ namespace UnityEngine
     public static class Input
     {
         public static int touchCount { get; internal set; }
+    }
+
+    public static class Random
+    {
+        static readonly System.Random random = new System.Random();
+        public static float value => (float)random.NextDouble();
     }
 
     public class Sprite : Object { }

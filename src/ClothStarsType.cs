@@ -1,0 +1,5 @@
+public enum ClothStarsType {
+    GeneralStars,
+    GymStars,
+    NightclubStars
+}

@@ -1,0 +1,7 @@
+public enum RewardType {
+    none,
+    addToCloth,
+    addToGems,
+    multiplyCoins,
+    multiplyPrestigeLikes
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class OfferTests : SceneTest
+{
+    OfferService offers => scene.Get<OfferService>();
+    string Text(string node) => scene.Find(node).GetComponent<Text>().text;
+
+    void ReachLevel30()
+    {
+        EngineLoop.Tick(1 / 60f);
+        player.Location.Value = "Nightclub_1";
+        player.Level.LevelNumber.Value = 30;
+        Wait(0.1f);
+    }
+
+    [Fact]
+    public void Level30CreatesTheClassyBundleAndTwoMoreAndOpensThePopup()
+    {
+        ReachLevel30();
+        List<OfferData> current = offers.CurrentOfferData.Value;
+        Assert.Equal(3, current.Count);
+        Assert.Equal("classyBundle", current[0].id);
+        Assert.Equal(3, current.Select(o => o.id).Distinct().Count());
+        Assert.Equal(current.Max(o => o.OfferDuration), player.OfferTimer.Value, 0);
+        Assert.True(scene.Find("OfferButton").activeSelf);
+        Assert.Equal(Menu.BundleOffer, scene.Get<UIState>().MenuOpen.Value);
+        Assert.Equal("Dress to impress the nightclub crowd.", Text("Description"));
+        Assert.Equal("$4.99", Text("Price"));
+        Assert.Equal("$9.99", Text("OldPriceText"));
+        Assert.Equal("+10%", Text("BonusLikeBoost"));
+        Assert.Equal("Avatar_Bundle", scene.Find("MainReward").transform.GetChild(0).name);
+        scene.Get<UIState>().OpenMenu(Menu.None);
+        Assert.Equal(0, scene.Find("MainReward").transform.childCount);
+    }
+
+    [Fact]
+    public void TheTimerCountsDownAndAtZeroEndsTheOffers()
+    {
+        ReachLevel30();
+        float start = player.OfferTimer.Value;
+        Wait(3, 10);
+        Assert.Equal(start - 3, player.OfferTimer.Value, 0);
+        player.OfferTimer.Value = 1.5f;
+        Wait(2.1f, 10);
+        Assert.Equal(0, player.OfferTimer.Value);
+        Assert.Empty(player.CurrentOfferIDs);
+        Assert.False(scene.Find("OfferButton").activeSelf);
+        Assert.Equal(Menu.None, scene.Get<UIState>().MenuOpen.Value);
+    }
+
+    [Fact]
+    public void TimeAwayComesOffTheTimerOnResume()
+    {
+        ReachLevel30();
+        player.LastSaved = scene.Get<TimeService>().NowTicks() - TimeSpan.FromSeconds(600).Ticks;
+        EngineLoop.Pause(true);
+        EngineLoop.Pause(false);
+        Assert.InRange(player.OfferTimer.Value, 7200 - 601, 7200 - 599);
+    }
+
+    [Fact]
+    public void BuyingGrantsNothingUnpaidAndEndsTheOfferWhenPaid()
+    {
+        ReachLevel30();
+        var notes = new List<NotificationBanner>();
+        scene.Get<UIState>().Notifications.Subscribe(notes.Add);
+        scene.Find("Buy1").GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(notes);
+        Assert.True(player.OfferTimer.Value > 0);
+        Assert.Empty(player.OwnedItems);
+        try
+        {
+            AppStore.AnswerPaid(true);
+            scene.Find("Buy1").GetComponent<Button>().onClick.Invoke();
+        }
+        finally { AppStore.AnswerPaid(false); }
+        Assert.Equal("Purchase complete: Classy Bundle", notes.Single().Text);
+        Assert.Contains("suit_classy_m", player.OwnedItems);
+        Assert.Equal(Menu.None, scene.Get<UIState>().MenuOpen.Value);
+        Assert.Equal(0, player.OfferTimer.Value);
+        Assert.Equal(0, player.LastOfferBoughtPrestiges.Value);
+        Assert.Equal(0, scene.Find("ExtraReward1").transform.childCount);
+    }
+
+    [Fact]
+    public void ARandomOfferIsAnUnownedOneOfTheLocation()
+    {
+        Assert.Same(OfferData.EMPTY, offers.getRandomOfferData("Moon"));
+        Assert.Equal("gymBundle", Enumerable.Range(0, 40).Select(_ => offers.getRandomOfferData("Gym_1").id).First(id => id == "gymBundle"));
+        foreach (string cloth in new[] { "suit_classy_m", "costume_funny_m", "shorts_beach_m", "tee_starter_m", "coat_gothic_m" })
+            player.OwnedItems.Add(cloth);
+        Assert.Same(OfferData.EMPTY, offers.getRandomOfferData("Nightclub_1"));
+        player.Avatar.gender = Avatar.Gender.FEMALE;
+        Assert.NotSame(OfferData.EMPTY, offers.getRandomOfferData("Nightclub_1"));
+    }
+}
