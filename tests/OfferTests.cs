@@ -100,3 +100,42 @@ public class OfferTests : SceneTest
         Assert.NotSame(OfferData.EMPTY, offers.getRandomOfferData("Nightclub_1"));
     }
 }
+
+public class OfferTriggerTests : SceneTest
+{
+    [Fact]
+    public void ANewLocationAfterThePrestigeCreatesItsOffersUnlessOneWasBought()
+    {
+        EngineLoop.Tick(1 / 60f);
+        player.PrestigesDone.Value = 1;
+        player.LastOfferBoughtPrestiges.Value = 1;
+        player.Location.Value = "Gym_1";
+        Assert.Equal(0, player.OfferTimer.Value);
+        player.LastOfferBoughtPrestiges.Value = 0;
+        player.Location.Value = "Gym_2";
+        Assert.Equal(3, scene.Get<OfferService>().CurrentOfferData.Value.Count);
+        Assert.True(player.OfferTimer.Value > 0);
+    }
+
+    [Fact]
+    public void ClosingWelcomeBackOpensTheOfferHalfTheTime()
+    {
+        EngineLoop.Tick(1 / 60f);
+        player.Location.Value = "Nightclub_1";
+        scene.Get<OfferService>().createOfferDatasForMultiple(location: "Nightclub_1");
+        var ui = scene.Get<UIState>();
+        var game = scene.Get<GameService>();
+        int opened = 0;
+        for (int i = 0; i < 30; i++)
+        {
+            game.WelcomeBackActive.Value = true;
+            game.WelcomeBackActive.Value = false;
+            Wait(0.3f);
+            Assert.Equal(Menu.None, ui.MenuOpen.Value);
+            Wait(0.3f);
+            if (ui.MenuOpen.Value == Menu.BundleOffer) opened++;
+            ui.OpenMenu(Menu.None);
+        }
+        Assert.InRange(opened, 3, 27);
+    }
+}
