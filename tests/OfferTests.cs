@@ -139,3 +139,35 @@ public class OfferTriggerTests : SceneTest
         Assert.InRange(opened, 3, 27);
     }
 }
+
+public class OfferRestoreTests
+{
+    [Fact]
+    public void SavedOfferIdsComeBackAtStartAndAnOwnedOneEndsTheSet()
+    {
+        var root = new GameObject("Root");
+        OfferService Start(PlayerData saved)
+        {
+            var container = new Zenject.DiContainer();
+            container.Bind<GameObject>().WithId("Root").FromInstance(root);
+            container.Bind<PlayerData>().FromInstance(saved);
+            container.Bind<ApplicationStateService>();
+            container.Bind<TimeService>();
+            container.Bind<OfferService>();
+            var service = container.Resolve<OfferService>();
+            service.Initialize();
+            return service;
+        }
+        var player = new PlayerData(0);
+        player.OfferTimer.Value = 100;
+        foreach (string id in new[] { "funnyBundle", "", "beachBundle" }) player.CurrentOfferIDs.Add(id);
+        Assert.Equal(new[] { "funnyBundle", "beachBundle" }, Start(player).CurrentOfferData.Value.Select(o => o.id));
+        Assert.Equal(new[] { "funnyBundle", "beachBundle" }, player.CurrentOfferIDs);
+
+        player.OwnedItems.Add("shorts_beach_m");
+        Start(player);
+        Assert.Equal(0, player.OfferTimer.Value);
+        Assert.Empty(player.CurrentOfferIDs);
+        UnityEngine.Object.Destroy(root);
+    }
+}
