@@ -4,6 +4,9 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using Spine;
+using Spine.Unity;
+using UniRx;
 using Zenject;
 
 /// <summary>
@@ -45,6 +48,8 @@ public class GameScene : IDisposable
 
         BuildLeaderboards(hud);
         BuildOffers(hud);
+        BuildLevels(hud, particles);
+        BuildBackdrop();
 
         GameObject context = Node("SceneContext", Root);
         var installer = Set(context.AddComponent<GameInstaller>(), ("root", Root));
@@ -52,7 +57,11 @@ public class GameScene : IDisposable
         Context = context.AddComponent<SceneContext>();
         Context.Installers.Add(installer);
         Context.Run();
+        // The menu system outside this part shows each screen while its menu is open.
+        Get<UIState>().MenuOpen.Subscribe(open => { foreach (var (menu, screen) in menuScreens) screen.SetActive(open == menu); });
     }
+
+    (Menu, GameObject)[] menuScreens;
 
     void BuildLeaderboards(GameObject hud)
     {
@@ -119,6 +128,70 @@ public class GameScene : IDisposable
             ("GemRewardPrefab", RewardPrefab("GemReward")), ("CoinRewardPrefab", RewardPrefab("CoinReward")), ("LikeRewardPrefab", RewardPrefab("LikeReward")));
     }
 
+    void BuildLevels(GameObject hud, ParticleSystem likeStream)
+    {
+        GameObject levelItem = Node("LevelItem", Prefabs);
+        Set(levelItem.AddComponent<LevelItem>(), ("LevelText", Label("LevelText", levelItem)), ("CurrentMarker", Node("Current", levelItem)));
+        GameObject bossItem = Node("BossItem", Prefabs);
+        GameObject bossPortrait = Node("BossPortrait", bossItem);
+        bossPortrait.AddComponent<Image>();
+        Set(bossItem.AddComponent<BossLevelItem>(), ("LevelBoss", bossPortrait), ("Button", Node("EnterBoss", bossItem).AddComponent<Button>()),
+            ("BossName", Label("BossName", bossItem)), ("LevelBossItemAnimator", bossItem.AddComponent<Animator>()));
+        GameObject comment = Node("Comment", Prefabs);
+        Set(comment.AddComponent<CommentItem>(), ("CommentText", Label("CommentText", comment)));
+
+        GameObject intro = Node("BossIntro", hud);
+        var bossInit = Set(intro.AddComponent<BossInitManager>(), ("BossTierNode", Node("BossTier", intro).transform), ("MyTierNode", Node("MyTier", intro).transform));
+        GameObject bar = Node("LevelProgressBar", hud), tutorialBossImage = Node("TutorialBossImage", hud);
+        tutorialBossImage.AddComponent<Image>();
+        var stageCoins = Node("StageCoins", hud).AddComponent<ParticleSystem>();
+        stageCoins.startLifetime = 1;
+        Set(Node("Stage", hud).AddComponent<LevelManager>(),
+            ("LikeStreamParticles", likeStream), ("CommentPrefab", comment), ("CommentNode", Node("Comments", hud).transform),
+            ("LevelProgressBar", bar.AddComponent<Slider>()), ("FastProgressBarFill", Node("FastFill", bar)), ("NormalProgressBarFill", Node("NormalFill", bar)),
+            ("LevelNode", Node("LevelNode", hud)), ("BossNode", Node("BossNode", hud)), ("LevelItemPrefab", levelItem), ("BossItemPrefab", bossItem),
+            ("TimeLineNode", Node("Timeline", hud).transform), ("TimelineTutorialBossImage", tutorialBossImage),
+            ("StageProgressBlockingGameObjects", new GameObject[0]), ("StageFinishedCoinParticles", stageCoins),
+            ("bossInitManager", bossInit), ("LikeBarController", bar.AddComponent<Animator>()));
+
+        GameObject bosses = Node("BossLevels", hud);
+        GameObject fight = Node("BossFight", bosses), complete = Node("BossComplete", bosses), fail = Node("BossFail", bosses);
+        GameObject debug = Node("BossDifficulty", bosses);
+        var manager = Set(bosses.AddComponent<BossLevelManager>(),
+            ("PlayerSlider", Node("PlayerBar", fight).AddComponent<Slider>()), ("OpponentSlider", Node("OpponentBar", fight).AddComponent<Slider>()),
+            ("BossStream", Node("BossStream", fight).AddComponent<ParticleSystem>()),
+            ("IntroPlayerNameText", Label("IntroPlayerName", intro)), ("IntroOpponentNameText", Label("IntroOpponentName", intro)),
+            ("PlayerLikeAmountText", Label("PlayerLikes", fight)), ("OpponentLikeAmountText", Label("OpponentLikes", fight)),
+            ("PlayerNameText", Label("PlayerName", fight)), ("OpponentNameText", Label("OpponentName", fight)),
+            ("DBGBossDifficultyText", debug.AddComponent<Text>()), ("ViewerText", Label("Viewers", fight)),
+            ("SceneContentAnimator", Root.AddComponent<Animator>()), ("BossCompleteAnimator", complete.AddComponent<Animator>()),
+            ("BossFailedAnimator", fail.AddComponent<Animator>()), ("VignetteAnimator", Node("Vignette", hud).AddComponent<Animator>()),
+            ("CompleteCommentText", Label("WinComment", complete)), ("FailCommentText", Label("LoseComment", fail)), ("FailAdviceText", Label("Advice", fail)));
+        debug.SetActive(false);
+        Node("ExitBoss", fight).AddComponent<Button>().onClick.AddListener(manager.ExitBossLevel);
+        Node("CloseBossComplete", complete).AddComponent<Button>().onClick.AddListener(manager.SkipBossCompleteSequence);
+        Node("CloseBossFail", fail).AddComponent<Button>().onClick.AddListener(manager.CloseBossFailDialog);
+        menuScreens = new[] { (Menu.BossInit, intro), (Menu.BossActive, fight), (Menu.BossComplete, complete), (Menu.BossLevelFail, fail) };
+    }
+
+    /// <summary>The backdrop's BG_place nodes, each with a skeleton whose clips end in _In, _Idle, _Out, _BossFight.</summary>
+    void BuildBackdrop()
+    {
+        GameObject backdrop = Node("Backdrop", Root);
+        Set(backdrop.AddComponent<BackdropController>(),
+            ("sceneContentAnimator", backdrop.AddComponent<Animator>()), ("sceneAgentsAnimator", Node("Agents", backdrop).AddComponent<Animator>()));
+        foreach (string place in new[] { "TutorialCreateCharacter", "TutorialNightclubEntrance", "TutorialLobby", "Wardrobe", "Nightclub_1", "Gym_1", "Nightclub_2", "Gym_2" })
+        {
+            GameObject skeleton = Node(place + "_Stage", Node("BG_" + place, backdrop));
+            skeleton.AddComponent<SkeletonAnimation>().skeletonDataAsset = new SkeletonDataAsset
+            {
+                skeletonData = new SkeletonData(new Spine.Animation(place + "_In", 1), new Spine.Animation(place + "_Idle", 2),
+                    new Spine.Animation(place + "_Out", 0.5f), new Spine.Animation(place + "_BossFight", 2))
+            };
+            skeleton.SetActive(false);
+        }
+    }
+
     GameObject RewardPrefab(string name)
     {
         GameObject prefab = Node(name, Prefabs);
@@ -132,7 +205,7 @@ public class GameScene : IDisposable
 
     /// <summary>The active scene object of that name.</summary>
     public GameObject Find(string name) =>
-        Root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+        Root.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
 
     public void Dispose()
     {

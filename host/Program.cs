@@ -7,6 +7,7 @@ using System.Reflection;
 using Big;
 using UnityEngine;
 using UnityEngine.UI;
+using Spine.Unity;
 
 /// <summary>
 /// Plays the game from typed commands, one a line, and prints what changed: UI texts, objects shown or
@@ -48,7 +49,7 @@ public static class Program
                 EngineLoop.Tick(1 / 60f, w.Length > 1 ? int.Parse(w[1]) : 1);
                 break;
             case "click":
-                var button = scene.Root.GetComponentsInChildren<Button>().FirstOrDefault(b => b.name == w[1] && b.gameObject.activeInHierarchy);
+                var button = scene.Root.GetComponentsInChildren<Button>(true).FirstOrDefault(b => b.name == w[1] && b.gameObject.activeInHierarchy);
                 if (button == null) Console.WriteLine("no button " + w[1] + " on screen");
                 else if (button.interactable) button.onClick.Invoke();
                 break;
@@ -72,7 +73,14 @@ public static class Program
                 scene.Get<FacebookService>().LogOut();
                 break;
             case "set":
-                SetValue(player, w[1].Split('.'), string.Join(" ", w.Skip(2)));
+                // A path starting with a service's name (GameService.TotalEarningsPerSecond) sets a value
+                // that the rest of the game produces; any other path is a PlayerData value.
+                string[] path = w[1].Split('.');
+                Type service = typeof(PlayerData).Assembly.GetType(path[0]);
+                if (service != null && path.Length > 1 && service != typeof(Level) && service != typeof(Avatar))
+                    SetValue(typeof(GameScene).GetMethod("Get").MakeGenericMethod(service).Invoke(scene, null), path.Skip(1).ToArray(), string.Join(" ", w.Skip(2)));
+                else
+                    SetValue(player, path, string.Join(" ", w.Skip(2)));
                 break;
             default:
                 Console.WriteLine("commands: wait S [FPS], tap N, click NAME, open MENU, show NAME, hide NAME, pause, resume, login, logout, set FIELD VALUE");
@@ -100,13 +108,21 @@ public static class Program
     static void Report(bool print)
     {
         var now = new List<(object key, string label, string value)>();
-        foreach (Transform t in scene.Root.GetComponentsInChildren<Transform>())
+        foreach (Transform t in scene.Root.GetComponentsInChildren<Transform>(true))
         {
             now.Add((t, t.name, t.gameObject.activeInHierarchy ? "shown" : "hidden"));
-            foreach (Text text in t.gameObject.GetComponents<Text>().Where(x => x.gameObject.activeInHierarchy))
+            if (!t.gameObject.activeInHierarchy) continue;
+            foreach (Text text in t.gameObject.GetComponents<Text>())
                 now.Add((text, t.parent.name + "." + t.name, '"' + text.text + '"'));
+            foreach (Slider slider in t.gameObject.GetComponents<Slider>())
+                now.Add((slider, t.name, slider.value.ToString("0.00", CultureInfo.InvariantCulture)));
+            foreach (Animator animator in t.gameObject.GetComponents<Animator>())
+                now.Add((animator, t.name + " trigger", animator.Triggers.LastOrDefault()));
+            foreach (SkeletonAnimation skeleton in t.gameObject.GetComponents<SkeletonAnimation>())
+                now.Add((skeleton, t.name + " clip", skeleton.state.GetCurrent(0)?.Animation.Name));
         }
         var player = scene.Get<PlayerData>();
+        now.Add(("menu", "menu", scene.Get<UIState>().MenuOpen.Value.ToString()));
         foreach (FieldInfo f in typeof(PlayerData).GetFields().Concat(typeof(Level).GetFields()))
         {
             object owner = f.DeclaringType == typeof(Level) ? player.Level : player;

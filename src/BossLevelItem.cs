@@ -28,10 +28,10 @@ public class BossLevelItem : MonoBehaviour, LevelObject {
             .SubscribeToActive(Button.gameObject)
             .AddTo(this);
 
-        // With the star challenge bypassed, the boss level is entered automatically whenever
-        // availability emits, without a click.
+        // With the star challenge bypassed, the boss level is entered automatically when it
+        // becomes available, without a click.
         Button.OnClickAsObservable().Select(_ => true).Merge(
-            player.Level.BossLevelAvailable.Where(_ => levelRunner.BypassStarChallenge.Value)
+            player.Level.BossLevelAvailable.Where(available => available && levelRunner.BypassStarChallenge.Value)
        )
             .Subscribe(_ => {
                 levelRunner.enterBossLevel();

@@ -169,7 +169,7 @@ public class BossLevelManager : MonoBehaviour
 				SkipBossCompleteSequence();
 			}).AddTo(this);
 
-		string genderPrefix = player.Avatar.gender == Gender.Female ? "Female" : "Male";
+		string genderPrefix = player.Avatar.gender == Avatar.Gender.FEMALE ? "Female" : "Male";
 
 		bossRunner.PassedBoss
 			.Where(p => p && !levelRunner.BypassStarChallenge.Value)

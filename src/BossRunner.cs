@@ -150,9 +150,9 @@ public class BossRunner : IInitializable
     {
         var nextBossLevel = levelRunner.CurrentData
             .Select(cd => (cd.Level - cd.Level % 20 + 20)) // the closest next and not-beaten boss level
-            .Distinct();
+            .DistinctUntilChanged();
 
-        // Distinct means each boss level's data is produced only once per run.
+        // DistinctUntilChanged produces a boss level's data each time the next boss level changes.
         NextBossLevelData = nextBossLevel
             .Select(lvl => levelRunner.LevelDatas.Data(lvl)); // the level data of the next boss level
         NextNextBossLevelData = NextBossLevelData
@@ -198,9 +198,9 @@ public class BossRunner : IInitializable
         // Likes passive earnings bring in over one fight.
         BigDouble x = lps * (long)settings.BossLevelDurationSeconds;
         // Each threshold is that passive amount plus N taps per second of average tap likes over
-        // the fight; with 30 s, 2 per tap and 10 lps, req3 = 30*2 + 300 = 360.
-        BigDouble req3 = (BigDouble)(1 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
-        BigDouble req9 = (BigDouble)(8 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        // the fight; with 30 s, 2 per tap and 10 lps, req3 = 3*30*2 + 300 = 480.
+        BigDouble req3 = (BigDouble)(3 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        BigDouble req9 = (BigDouble)(9 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
         BigDouble req12 = (BigDouble)(12 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
         BigDouble req18 = (BigDouble)(18 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
 

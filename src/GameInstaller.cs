@@ -26,6 +26,12 @@ public class GameInstaller : MonoInstaller
         Container.Bind<FacebookService>().AsSingle();
         Container.Bind<SocialPlatformService>().AsSingle();
         Container.Bind<FollowersLeaderboardService>().AsSingle();
+        Container.Bind<RewardService>().AsSingle();
+        Container.Bind<SkillRunner>().AsSingle();
+        Container.Bind<TutorialService>().AsSingle();
+        Container.Bind<AvatarRenderService>().AsSingle();
+        Container.BindInterfacesAndSelfTo<LevelRunner>().AsSingle();
+        Container.BindInterfacesAndSelfTo<BossRunner>().AsSingle();
         Container.BindInterfacesAndSelfTo<IAPService>().AsSingle();
         Container.Bind<AvatarAssetManager>().AsSingle();
         Container.Bind<ClothStarsService>().AsSingle();

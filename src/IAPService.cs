@@ -10,7 +10,7 @@ using Zenject;
 /// The store's items (from Resources/iapitems), their prices from the app store, and purchases.
 /// </summary>
 public class IAPService : IInitializable {
-    [Inject] private PlayerData player;
+    [Inject] private RewardService rewards;
 
     public static Dictionary<string, IAPItem> Items = new Dictionary<string, IAPItem>();
 
@@ -46,26 +46,9 @@ public class IAPService : IInitializable {
                 return;
             }
             foreach (Reward reward in item.ExtraRewards.Prepend(item.Reward)) {
-                Grant(reward);
+                rewards.Give(reward, IncomeType.Purchase);
             }
             IAPCompleted.OnNext(new IAPTransactionState(item));
         });
-    }
-
-    private void Grant(Reward reward) {
-        switch (reward.Type) {
-            case RewardType.addToCloth:
-                player.OwnedItems.Add(reward.Parameter);
-                break;
-            case RewardType.addToGems:
-                player.Gems.Value += (long)reward.Amount.ToDouble();
-                break;
-            case RewardType.multiplyCoins:
-                player.Coins.Value *= reward.Amount;
-                break;
-            case RewardType.multiplyPrestigeLikes:
-                player.PrestigeLikes.Value *= reward.Amount;
-                break;
-        }
     }
 }

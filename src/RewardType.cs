@@ -1,5 +1,6 @@
 public enum RewardType {
     none,
+    addToCoins,
     addToCloth,
     addToGems,
     multiplyCoins,

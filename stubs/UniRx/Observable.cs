@@ -38,6 +38,7 @@ namespace UniRx
         public static IObservable<TResult> SelectMany<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector) => Rx.SelectMany(source, selector);
         public static IObservable<TResult> Zip<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.Zip(first, second, selector);
         public static IObservable<TResult> CombineLatest<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.CombineLatest(first, second, selector);
+        public static IObservable<TResult> CombineLatest<T1, T2, T3, TResult>(this IObservable<T1> first, IObservable<T2> second, IObservable<T3> third, Func<T1, T2, T3, TResult> selector) => Rx.CombineLatest(first, second, third, selector);
         public static IObservable<Pair<T>> Pairwise<T>(this IObservable<T> source) =>
             Rx.Select(Rx.Where(Rx.Buffer(source, 2, 1), b => b.Count == 2), b => new Pair<T>(b[0], b[1]));
         public static IObservable<T> TakeUntilDestroy<T>(this IObservable<T> source, Component component) =>

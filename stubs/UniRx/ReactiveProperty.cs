@@ -82,3 +82,50 @@ namespace UniRx
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => added;
     }
 }
+
+namespace UniRx
+{
+    public struct DictionaryAddEvent<TKey, TValue>
+    {
+        public TKey Key { get; }
+        public TValue Value { get; }
+        public DictionaryAddEvent(TKey key, TValue value) { Key = key; Value = value; }
+    }
+
+    public struct DictionaryReplaceEvent<TKey, TValue>
+    {
+        public TKey Key { get; }
+        public TValue OldValue { get; }
+        public TValue NewValue { get; }
+        public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue) { Key = key; OldValue = oldValue; NewValue = newValue; }
+    }
+
+    public class ReactiveDictionary<TKey, TValue>
+    {
+        readonly Dictionary<TKey, TValue> inner = new Dictionary<TKey, TValue>();
+        readonly System.Reactive.Subjects.Subject<DictionaryAddEvent<TKey, TValue>> added = new System.Reactive.Subjects.Subject<DictionaryAddEvent<TKey, TValue>>();
+        readonly System.Reactive.Subjects.Subject<DictionaryReplaceEvent<TKey, TValue>> replaced = new System.Reactive.Subjects.Subject<DictionaryReplaceEvent<TKey, TValue>>();
+
+        public TValue this[TKey key]
+        {
+            get => inner[key];
+            set
+            {
+                if (inner.TryGetValue(key, out TValue old))
+                {
+                    inner[key] = value;
+                    replaced.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, old, value));
+                }
+                else
+                {
+                    inner[key] = value;
+                    added.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
+                }
+            }
+        }
+
+        public bool ContainsKey(TKey key) => inner.ContainsKey(key);
+        public IObservable<DictionaryAddEvent<TKey, TValue>> ObserveAdd() => added;
+        public IObservable<DictionaryReplaceEvent<TKey, TValue>> ObserveReplace() => replaced;
+    }
+}

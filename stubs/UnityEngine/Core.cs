@@ -38,6 +38,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public static readonly float Epsilon = float.Epsilon;
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -59,6 +60,7 @@ namespace UnityEngine
     {
         static readonly System.Random random = new System.Random();
         public static float value => (float)random.NextDouble();
+        public static int Range(int min, int maxExclusive) => random.Next(min, maxExclusive);
     }
 
     public class Sprite : Object { }
@@ -131,6 +133,13 @@ namespace UnityEngine
         public float orthographicSize = 5;
         public static Camera main => GameObject.all.Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+    }
+
+    /// <summary>Records the triggers set on it; no animation is played.</summary>
+    public class Animator : Behaviour
+    {
+        public readonly System.Collections.Generic.List<string> Triggers = new System.Collections.Generic.List<string>();
+        public void SetTrigger(string name) => Triggers.Add(name);
     }
 
     public struct Keyframe

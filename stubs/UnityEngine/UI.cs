@@ -16,6 +16,11 @@ namespace UnityEngine.UI
         public Material material;
     }
 
+    public class Slider : Behaviour
+    {
+        public float value;
+    }
+
     public class Button : Behaviour
     {
         public class ButtonClickedEvent

@@ -83,7 +83,7 @@ namespace Zenject
         public GameObject InstantiatePrefab(GameObject prefab)
         {
             GameObject copy = UnityEngine.Object.Instantiate(prefab);
-            foreach (MonoBehaviour b in copy.GetComponentsInChildren<MonoBehaviour>()) Inject(b);
+            foreach (MonoBehaviour b in copy.GetComponentsInChildren<MonoBehaviour>(true)) Inject(b);
             return copy;
         }
 

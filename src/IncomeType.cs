@@ -1,0 +1,8 @@
+/// <summary>
+/// Where a reward came from.
+/// </summary>
+public enum IncomeType {
+    StageCompleted,
+    BossCompleted,
+    Purchase
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An entry of the level timeline.
+/// </summary>
+public interface LevelObject {
+    LevelData GetLevel();
+}
