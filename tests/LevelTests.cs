@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Big;
@@ -173,5 +174,109 @@ public class BossFightTests : SceneTest
         Wait(6);
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
         Assert.NotEqual(UILevelState.BOSS_LEVEL_FAILED, ui.LevelState.Value);
+    }
+}
+
+public class BossAndBackdropTests : SceneTest
+{
+    string Clip(string place) => scene.Find(place + "_Stage").GetComponent<SkeletonAnimation>().state.GetCurrent(0)?.Animation.Name;
+
+    [Fact]
+    public void BossDifficultyUsesThreeNineTwelveAndEighteenTapsASecond()
+    {
+        var bosses = scene.Get<BossRunner>();
+        Assert.Equal(BossDifficulty.veryEasy, bosses.getBossDifficulty(8, 0));
+        Assert.Equal(BossDifficulty.easy, bosses.getBossDifficulty(25, 0));
+        Assert.Equal(BossDifficulty.normal, bosses.getBossDifficulty(30, 0));
+        Assert.Equal(BossDifficulty.hard, bosses.getBossDifficulty(50, 0));
+        Assert.Equal(BossDifficulty.impossible, bosses.getBossDifficulty(55, 0));
+        Assert.Equal(BossDifficulty.veryEasy, bosses.getBossDifficulty(308, 10));
+    }
+
+    [Fact]
+    public void BossItemsShowTheirBossFromTheSocialPlatformWithTierBadges()
+    {
+        EngineLoop.Tick(1 / 60f);
+        player.Followers.Value = 5000;
+        player.Level.LevelNumber.Value = 5;
+        player.TutorialStep.Value = 18;
+        Wait(1.5f);
+        var bosses = scene.Get<BossRunner>();
+        var social = scene.Get<SocialPlatformService>();
+        Assert.Equal(new long[] { 20, 40 }, new long[] { 20, 40 }.Where(bosses.LevelBosses.ContainsKey));
+        PublicPlayerData boss = bosses.LevelBosses[20];
+        Assert.Same(boss, social.AvailablePlayers[boss.playerId]);
+        Transform item = scene.Find("Timeline").transform.Cast<Transform>().First(t => t.name == "BossItem");
+        Assert.Equal(boss.avatar.DisplayName.Value, item.Find("BossName").GetComponent<Text>().text);
+        var texture = item.Find("BossPortrait").GetComponent<Image>().material.GetTexture("_MainTex");
+        Assert.NotNull(texture);
+        Assert.Equal("FameTier_Influencer", scene.Find("MyTier").transform.GetChild(0).name);
+        Assert.Single(scene.Find("BossTier").transform.Cast<Transform>());
+    }
+
+    [Fact]
+    public void TheBackdropFollowsTheTutorialTheLocationAndTheWardrobe()
+    {
+        Wait(2 / 60f);
+        Assert.Equal("TutorialCreateCharacter_Idle", Clip("TutorialCreateCharacter"));
+        player.Location.Value = "Gym_1";
+        player.TutorialStep.Value = 3;
+        Assert.Equal("TutorialCreateCharacter_Out", Clip("TutorialCreateCharacter"));
+        Assert.Equal("TutorialNightclubEntrance_In", Clip("TutorialNightclubEntrance"));
+        Wait(1.1f);
+        Assert.Equal("TutorialNightclubEntrance_Idle", Clip("TutorialNightclubEntrance"));
+        Assert.False(scene.Find("TutorialCreateCharacter_Stage").activeSelf);
+        player.TutorialStep.Value = 6;
+        Assert.Equal("TutorialLobby_In", Clip("TutorialLobby"));
+        player.Level.LevelNumber.Value = 25;
+        Assert.Equal("Gym_1_In", Clip("Gym_1"));
+        scene.Get<UIState>().OpenMenu(Menu.Wardrobe);
+        Assert.Equal("Wardrobe_In", Clip("Wardrobe"));
+        Assert.Equal("Gym_1_Out", Clip("Gym_1"));
+        scene.Get<UIState>().OpenMenu(Menu.None);
+        Assert.Equal("Gym_1_In", Clip("Gym_1"));
+    }
+
+    [Fact]
+    public void TheLikeStreamFollowsEarningsTappingAndSkills()
+    {
+        EngineLoop.Tick(1 / 60f);
+        player.TutorialStep.Value = 9;
+        var stream = scene.Find("LikeStream").GetComponent<ParticleSystem>();
+        var game = scene.Get<GameService>();
+        Assert.Equal(0, stream.rateOverTime.constantMax);
+        game.TotalEarningsPerSecond.Value = 1000;
+        Assert.Equal(1.05f, stream.rateOverTime.constantMax, 3);
+        scene.Get<SkillRunner>().AnySkillActive.Value = true;
+        Assert.Equal(0.6f, stream.startSpeed.constantMin, 3);
+        game.TotalEarningsPerSecond.Value = 2000;
+        Assert.Equal(4 * 1.6f, stream.rateOverTime.constantMax, 3);
+        scene.Get<SkillRunner>().AnySkillActive.Value = false;
+        game.TotalEarningsPerSecond.Value = 0;
+        Assert.Equal(0, stream.rateOverTime.constantMax);
+
+        game.TotalEarningsPerSecond.Value = 1e-3;
+        int before = stream.particleCount;
+        EngineLoop.Tick(1 / 60f, 9);
+        Assert.Equal(before + 1, stream.particleCount);
+        Assert.InRange(stream.startSpeed.constantMax, 0.3f + 9 * 0.01f * 1.7f - 0.01f, 0.3f + 9 * 0.01f * 1.7f + 0.01f);
+    }
+}
+
+public class DebugBuildTests : IDisposable
+{
+    readonly GameScene scene = new GameScene(new GameSettings { DebugBuild = true });
+    public void Dispose() => scene.Dispose();
+
+    [Fact]
+    public void TheBossDifficultyShowsFromStep18()
+    {
+        EngineLoop.Tick(1 / 60f);
+        var text = scene.Find("BossDifficulty");
+        scene.Get<PlayerData>().TutorialStep.Value = 17;
+        Assert.False(text.activeSelf);
+        scene.Get<PlayerData>().TutorialStep.Value = 18;
+        Assert.True(text.activeSelf);
+        Assert.StartsWith("Boss: ", text.GetComponent<Text>().text);
     }
 }
