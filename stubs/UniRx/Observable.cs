@@ -27,13 +27,11 @@ namespace UniRx
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
         public static IObservable<T> TakeWhile<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.TakeWhile(source, predicate);
         public static IObservable<T> TakeUntil<T, TOther>(this IObservable<T> source, IObservable<TOther> other) => Rx.TakeUntil(source, other);
-        public static IObservable<T> Distinct<T>(this IObservable<T> source) => Rx.Distinct(source);
         public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Rx.DistinctUntilChanged(source);
         public static IObservable<T> LastOrDefault<T>(this IObservable<T> source) => Rx.Select(Rx.LastOrDefaultAsync(source), x => x);
         public static IObservable<T> Switch<T>(this IObservable<IObservable<T>> sources) => Rx.Switch(sources);
         public static IObservable<T> Merge<T>(params IObservable<T>[] sources) => Rx.Merge(sources);
         public static IObservable<T> Merge<T>(this IObservable<T> first, params IObservable<T>[] others) => Rx.Merge(first, Rx.Merge(others));
-        public static IObservable<T> Concat<T>(this IObservable<T> first, IObservable<T> second) => Rx.Concat(first, second);
         public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, int count) => Rx.Buffer(source, count);
         public static IObservable<TResult> SelectMany<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector) => Rx.SelectMany(source, selector);
         public static IObservable<TResult> Zip<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.Zip(first, second, selector);
@@ -45,9 +43,7 @@ namespace UniRx
             Rx.TakeUntil(source, Rx.Create<Unit>(o => { component.gameObject.disposeOnDestroy.Add(System.Reactive.Disposables.Disposable.Create(() => o.OnNext(Unit.Default))); return () => { }; }));
 
         public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source) => new ReactiveProperty<T>(source);
-        public static ReactiveProperty<T> ToReactiveProperty<T>(this IObservable<T> source, T initialValue) => new ReactiveProperty<T>(source, initialValue);
         public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source) => new ReadOnlyReactiveProperty<T>(source);
-        public static ReadOnlyReactiveProperty<T> ToReadOnlyReactiveProperty<T>(this IObservable<T> source, T initialValue) => new ReadOnlyReactiveProperty<T>(source, initialValue);
     }
 
     public struct Pair<T>

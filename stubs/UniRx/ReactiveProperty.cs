@@ -14,17 +14,15 @@ namespace UniRx
         public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
     }
 
-    public class ReactiveProperty<T> : IObservable<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>
     {
         readonly System.Reactive.Subjects.Subject<T> changes = new System.Reactive.Subjects.Subject<T>();
-        readonly IDisposable source;
         bool hasValue;
         T value;
 
         public ReactiveProperty() : this(default(T)) { }
         public ReactiveProperty(T initialValue) { value = initialValue; hasValue = true; }
-        public ReactiveProperty(IObservable<T> source) { this.source = System.ObservableExtensions.Subscribe(source, SetValueAndForceNotify); }
-        public ReactiveProperty(IObservable<T> source, T initialValue) : this(initialValue) { this.source = System.ObservableExtensions.Subscribe(source, v => Value = v); }
+        public ReactiveProperty(IObservable<T> source) { System.ObservableExtensions.Subscribe(source, v => Value = v); }
 
         public T Value
         {
@@ -44,16 +42,12 @@ namespace UniRx
             if (hasValue) observer.OnNext(value);
             return changes.Subscribe(observer);
         }
-
-        public void Dispose() => source?.Dispose();
-        public override string ToString() => value?.ToString();
     }
 
     public class ReadOnlyReactiveProperty<T> : IObservable<T>
     {
         readonly ReactiveProperty<T> inner;
         public ReadOnlyReactiveProperty(IObservable<T> source) { inner = new ReactiveProperty<T>(source); }
-        public ReadOnlyReactiveProperty(IObservable<T> source, T initialValue) { inner = new ReactiveProperty<T>(source, initialValue); }
         public T Value => inner.Value;
         public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
     }

@@ -47,8 +47,6 @@ namespace UnityEngine
             copy.activeSelf = source.activeSelf;
             map[source] = copy;
             map[source.transform] = copy.transform;
-            copy.transform.localScale = source.transform.localScale;
-            copy.transform.position = source.transform.position;
             if (parent != null) copy.transform.SetParent(parent, false);
             foreach (Component c in source.components.Where(c => !(c is Transform)))
                 map[c] = copy.AddComponent(c.GetType());
