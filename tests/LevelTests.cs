@@ -95,6 +95,7 @@ public class LevelTests : SceneTest
         Avatar boss = bosses.CurrentBossAvatar.Value;
         player.BufferedLikes.Value = levels.CurrentData.Value.LikesToCompleteStage;
         Assert.Equal(Menu.BossComplete, ui.MenuOpen.Value);
+        Assert.Equal(6, scene.Find("StageCoins").GetComponent<ParticleSystem>().particleCount);
         Assert.Contains(Text("WinComment"), Enumerable.Range(1, 5).Select(i => scene.Get<LocalizationService>().Text("Bossfight.Win.comment" + i)));
         Assert.Contains("MaleLaugh", laughs);
         Assert.Equal(1, player.LifeTimeBossesBeat.Value);
