@@ -77,7 +77,7 @@ public static class Program
                 // that the rest of the game produces; any other path is a PlayerData value.
                 string[] path = w[1].Split('.');
                 Type service = typeof(PlayerData).Assembly.GetType(path[0]);
-                if (service != null && path.Length > 1 && service != typeof(Level) && service != typeof(Avatar))
+                if (typeof(PlayerData).GetField(path[0]) == null && service != null)
                     SetValue(typeof(GameScene).GetMethod("Get").MakeGenericMethod(service).Invoke(scene, null), path.Skip(1).ToArray(), string.Join(" ", w.Skip(2)));
                 else
                     SetValue(player, path, string.Join(" ", w.Skip(2)));
@@ -127,7 +127,7 @@ public static class Program
         {
             object owner = f.DeclaringType == typeof(Level) ? player.Level : player;
             PropertyInfo reactive = f.GetValue(owner)?.GetType().GetProperty("Value");
-            if (reactive != null) now.Add((f, "player." + f.Name, Convert.ToString(reactive.GetValue(f.GetValue(owner)), CultureInfo.InvariantCulture)));
+            if (reactive != null && !reactive.PropertyType.IsGenericType) now.Add((f, "player." + f.Name, Convert.ToString(reactive.GetValue(f.GetValue(owner)), CultureInfo.InvariantCulture)));
         }
         var changed = new HashSet<object>();
         foreach (var (key, label, value) in now)

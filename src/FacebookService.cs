@@ -17,9 +17,9 @@ public class FacebookService {
     /// </summary>
     public void LogIn() {
         FacebookSignIn.LogIn();
+        IsLoggedToFacebook.Value = true;
         ProfilePicTex.Value = FacebookSignIn.ProfilePicture();
         player.PlayFabToFBIds.Value = GameBackend.PlayerIdsFromFacebookIds(FacebookSignIn.FriendIds());
-        IsLoggedToFacebook.Value = true;
     }
 
     public void LogOut() {
