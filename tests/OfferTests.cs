@@ -34,6 +34,9 @@ public class OfferTests : SceneTest
         Assert.Equal("$4.99", Text("Price"));
         Assert.Equal("$9.99", Text("OldPriceText"));
         Assert.Equal("+10%", Text("BonusLikeBoost"));
+        Assert.Equal("50", scene.Find("ExtraReward1").transform.GetChild(0).GetComponentInChildren<Text>().text);
+        player.Coins.Value = 500;
+        Assert.Equal("2K", scene.Find("ExtraReward2").transform.GetChild(0).GetComponentInChildren<Text>().text);
         Assert.Equal("Avatar_Bundle", scene.Find("MainReward").transform.GetChild(0).name);
         scene.Get<UIState>().OpenMenu(Menu.None);
         Assert.Equal(0, scene.Find("MainReward").transform.childCount);
@@ -91,6 +94,8 @@ public class OfferTests : SceneTest
     [Fact]
     public void ARandomOfferIsAnUnownedOneOfTheLocation()
     {
+        Assert.Equal("", offers.Items["funnyBundle"].OldPriceBundleID);
+        Assert.Equal("costume_funny_f", offers.Items["funnyBundle"].getClothID(Avatar.Gender.FEMALE));
         Assert.Same(OfferData.EMPTY, offers.getRandomOfferData("Moon"));
         Assert.Equal("gymBundle", Enumerable.Range(0, 40).Select(_ => offers.getRandomOfferData("Gym_1").id).First(id => id == "gymBundle"));
         foreach (string cloth in new[] { "suit_classy_m", "costume_funny_m", "shorts_beach_m", "tee_starter_m", "coat_gothic_m" })
@@ -143,7 +148,7 @@ public class OfferTriggerTests : SceneTest
 public class OfferRestoreTests
 {
     [Fact]
-    public void SavedOfferIdsComeBackAtStartAndAnOwnedOneEndsTheSet()
+    public void SavedOfferIdsAndTimeAwayComeBackAtStartAndAnOwnedOneEndsTheSet()
     {
         var root = new GameObject("Root");
         OfferService Start(PlayerData saved)
@@ -160,9 +165,11 @@ public class OfferRestoreTests
         }
         var player = new PlayerData(0);
         player.OfferTimer.Value = 100;
+        player.LastSaved = DateTime.UtcNow.Ticks - TimeSpan.FromSeconds(10).Ticks;
         foreach (string id in new[] { "funnyBundle", "", "beachBundle" }) player.CurrentOfferIDs.Add(id);
         Assert.Equal(new[] { "funnyBundle", "beachBundle" }, Start(player).CurrentOfferData.Value.Select(o => o.id));
         Assert.Equal(new[] { "funnyBundle", "beachBundle" }, player.CurrentOfferIDs);
+        Assert.InRange(player.OfferTimer.Value, 89, 90.5f);
 
         player.OwnedItems.Add("shorts_beach_m");
         Start(player);
