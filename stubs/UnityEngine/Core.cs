@@ -86,7 +86,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly System.Collections.Generic.Dictionary<string, Texture> textures = new System.Collections.Generic.Dictionary<string, Texture>();
-        public Material() { }
         public Material(Material source) { if (source != null) foreach (var t in source.textures) textures[t.Key] = t.Value; }
         public void SetTexture(string name, Texture texture) => textures[name] = texture;
         public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
