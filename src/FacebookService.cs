@@ -24,7 +24,7 @@ public class FacebookService {
 
     public void LogOut() {
         FacebookSignIn.LogOut();
-        IsLoggedToFacebook.Value = false;
         ProfilePicTex.Value = null;
+        IsLoggedToFacebook.Value = false;
     }
 }

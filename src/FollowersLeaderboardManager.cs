@@ -126,8 +126,10 @@ public class FollowersLeaderboardManager : MonoBehaviour
 			.Subscribe(_ => {
 				ResetFBPictures();
 				ClearFriendLeaderboard();
-				// Sets false with a forced notify so the latest stored value is no longer true and
-				// the picture pipeline's gate stays shut until a fresh friends list completes.
+				// The list is gone, so the next login may fetch it at once.
+				leaderboardService.FriendLeaderboardOnCooldown.Value = false;
+				// The picture pipeline's Where drops this false and keeps its last values, so
+				// FacebookService.LogOut clears the picture before the login flag.
 				FriendLeaderboardSetup.SetValueAndForceNotify(false);
 			})
 			.AddTo(this);

@@ -54,6 +54,7 @@ public class LeaderboardItem : MonoBehaviour
   private UIState uIState;
   private LeaderboardAvatarPopupManager leaderboardAvatarPopupManager;
   private GameObject countryFlag;
+  private IDisposable playerNameBinding;
 
   private void Awake()
   {
@@ -87,7 +88,7 @@ public class LeaderboardItem : MonoBehaviour
 
   public void BindToPlayerName(ReactiveProperty<string> nameProperty)
   {
-    nameProperty
+    playerNameBinding = nameProperty
         .SubscribeToText(PlayerName)
         .AddTo(this);
   }
@@ -99,11 +100,11 @@ public class LeaderboardItem : MonoBehaviour
   public void Reset()
   {
     DestroyAvatarElements();
+    playerNameBinding?.Dispose();
     ResetProfileImage();
     LoadingOverlay.SetActive(true);
     // Stays disabled until an avatar arrives; SetItemAvatar enables it only for other players.
     ShowAvatarButton.interactable = false;
-    FbImageNode.SetActive(false);
 
     if (countryFlag != null)
     {
@@ -198,6 +199,7 @@ public class LeaderboardItem : MonoBehaviour
   {
     ProfileImage.sprite = placeholderFBImageSprite;
     ProfileImage.color = placeholderFBImageColor;
+    FbImageNode.SetActive(false);
   }
 
   public void SetProfileImage(Texture tex)

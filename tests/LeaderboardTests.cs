@@ -90,10 +90,16 @@ public class LeaderboardTests : SceneTest
         player.Avatar.DisplayName.Value = "Renamed";
         Assert.Equal("Renamed", Text(rows[4], "PlayerName"));
 
+        Show("GlobalLeaderboard");
+
         scene.Get<FacebookService>().LogOut();
         Assert.Empty(Rows(Panel("FriendsLeaderboard")));
-        Assert.Null(rows[0].Find("ProfileImage").GetComponent<Image>().sprite);
-        Assert.Equal(Color.white, rows[0].Find("ProfileImage").GetComponent<Image>().color);
+        Assert.All(Rows(Panel("GlobalLeaderboard")), r => Assert.False(r.Find("FbImage").gameObject.activeSelf));
+        scene.Get<FacebookService>().LogIn();
+        Show("FriendsLeaderboard");
+        Assert.Equal(5, Rows(Panel("FriendsLeaderboard")).Length);
+        player.Avatar.DisplayName.Value = "Again";
+        Assert.Equal(2, Rows(Panel("FriendsLeaderboard")).Concat(Rows(Panel("GlobalLeaderboard"))).Count(r => Text(r, "PlayerName") == "Again"));
     }
 
     [Fact]
