@@ -150,9 +150,9 @@ public class BossRunner : IInitializable
     {
         var nextBossLevel = levelRunner.CurrentData
             .Select(cd => (cd.Level - cd.Level % 20 + 20)) // the closest next and not-beaten boss level
-            .DistinctUntilChanged();
+            .Distinct();
 
-        // DistinctUntilChanged produces a boss level's data each time the next boss level changes.
+        // Distinct means each boss level's data is produced only once per run.
         NextBossLevelData = nextBossLevel
             .Select(lvl => levelRunner.LevelDatas.Data(lvl)); // the level data of the next boss level
         NextNextBossLevelData = NextBossLevelData

@@ -86,6 +86,17 @@ public class LevelManager : MonoBehaviour
         bindProgressbar();
         bindActive();
 
+        // The badge and the avatar a win keeps belong to the boss of the level being entered.
+        bossRunner.BossLevelData
+            .Where(ld => bossRunner.LevelBosses.ContainsKey(ld.Level))
+            .Select(ld => bossRunner.LevelBosses[ld.Level])
+            .Subscribe(boss =>
+            {
+                bossInitManager.SetupTierImages(boss.leaderboardTier, followersLeaderboardService.CurrentLeaderboardTier.Value.Id);
+                bossRunner.CurrentBossAvatar.Value = boss.avatar;
+            })
+            .AddTo(this);
+
         // Each binding waits for its tutorial step and runs only once because of Take(1).
         player.TutorialStep.Where(step => step >= 9).Take(1).Subscribe(_ => bindLikeStream()).AddTo(this);
         player.TutorialStep.Where(step => step >= 18).Take(1).Subscribe(_ => bindLevelObjects()).AddTo(this);
@@ -251,11 +262,8 @@ public class LevelManager : MonoBehaviour
     {
         var boss = bossRunner.LevelBosses[ld.Level];
 
-        // Every call overwrites NextBoss and CurrentBossAvatar, so the most recently textured boss
-        // item wins.
+        // Every call overwrites NextBoss, so the most recently textured boss item wins.
         player.NextBoss = boss;
-
-        bossInitManager.SetupTierImages(boss.leaderboardTier, followersLeaderboardService.CurrentLeaderboardTier.Value.Id);
 
 
         avatarRenderService.GetTextureForAvatarAsync(boss.avatar, null, tex =>
@@ -273,8 +281,6 @@ public class LevelManager : MonoBehaviour
                 BossImage.material = newMaterial;
             }
         });
-
-        bossRunner.CurrentBossAvatar.Value = boss.avatar;
     }
 
     private void InstantiateComment()

@@ -116,6 +116,7 @@ public class LevelRunner : IInitializable {
     /// Enters the next boss level from the level before it.
     /// </summary>
     public void enterBossLevel() {
+        if (CurrentData.Value.Type == LevelType.boss) return;
         long level = CurrentData.Value.Level;
         player.Level.LevelNumber.Value = level - level % GameSettings.BOSS_LEVEL_INTERVAL + GameSettings.BOSS_LEVEL_INTERVAL;
     }
@@ -124,7 +125,8 @@ public class LevelRunner : IInitializable {
     /// Leaves a boss level for the end of the level before it, with its bar full.
     /// </summary>
     public void goBackToEndOfPreviousLevelFromBoss() {
-        player.Level.LevelNumber.Value = CurrentData.Value.Level - 1;
-        player.BufferedLikes.Value = CurrentData.Value.LikesToCompleteStage;
+        LevelData previous = LevelDatas.Data(CurrentData.Value.Level - 1);
+        player.BufferedLikes.Value = previous.LikesToCompleteStage;
+        player.Level.LevelNumber.Value = previous.Level;
     }
 }

@@ -92,7 +92,7 @@ public class LevelTests : SceneTest
         Wait(10);
         Assert.InRange(bosses.BossTimer.Value, 19.5f, 20.5f);
         Assert.InRange(scene.Find("OpponentBar").GetComponent<Slider>().value, 0.3f, 0.36f);
-        Avatar boss = bosses.CurrentBossAvatar.Value;
+        Avatar boss = bosses.LevelBosses[20].avatar;
         player.BufferedLikes.Value = levels.CurrentData.Value.LikesToCompleteStage;
         Assert.Equal(Menu.BossComplete, ui.MenuOpen.Value);
         Assert.Equal(6, scene.Find("StageCoins").GetComponent<ParticleSystem>().particleCount);
@@ -106,6 +106,30 @@ public class LevelTests : SceneTest
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
         Assert.Equal(21, player.Level.LevelNumber.Value);
         Assert.Equal("Nightclub_1_Idle", Clip("Nightclub_1"));
+    }
+
+    [Fact]
+    public void TheBossItemsDoNotSkipTheBossBeingFought()
+    {
+        Start(18, 19);
+        EnterFight();
+        Button[] enter = scene.Find("Timeline").GetComponentsInChildren<Button>().Where(b => b.name == "EnterBoss").ToArray();
+        Assert.NotEmpty(enter);
+        foreach (Button button in enter) button.onClick.Invoke();
+        Assert.Equal(20, player.Level.LevelNumber.Value);
+    }
+
+    [Fact]
+    public void TheIntroShowsTheTierOfTheBossBeingFought()
+    {
+        Start(18, 19);
+        player.Followers.Value = 5000;
+        Wait(1.1f);
+        PublicPlayerData fought = bosses.LevelBosses[20];
+        bosses.LevelBosses[40] = scene.Get<SocialPlatformService>().AvailablePlayers.Values.First(p => p.leaderboardTier != fought.leaderboardTier);
+        EnterFight();
+        Assert.Equal("FameTier_" + fought.leaderboardTier, scene.Find("BossTier").transform.Cast<Transform>().Single().name);
+        Assert.Equal("FameTier_Influencer", scene.Find("MyTier").transform.GetChild(0).name);
     }
 }
 
@@ -137,6 +161,7 @@ public class BossFightTests : SceneTest
         Assert.Equal(Menu.None, ui.MenuOpen.Value);
         Assert.Equal(19, player.Level.LevelNumber.Value);
         Assert.Equal(levels.CurrentData.Value.LikesToCompleteStage, player.BufferedLikes.Value);
+        Assert.Equal(1, scene.Find("LevelProgressBar").GetComponent<Slider>().value);
         Wait(2);
         Assert.Equal(19, player.Level.LevelNumber.Value);
         GameObject enter = scene.Find("Timeline").GetComponentsInChildren<Button>().First(b => b.name == "EnterBoss").gameObject;
@@ -211,8 +236,6 @@ public class BossAndBackdropTests : SceneTest
         Assert.Equal(boss.avatar.DisplayName.Value, item.Find("BossName").GetComponent<Text>().text);
         var texture = item.Find("BossPortrait").GetComponent<Image>().material.GetTexture("_MainTex");
         Assert.NotNull(texture);
-        Assert.Equal("FameTier_Influencer", scene.Find("MyTier").transform.GetChild(0).name);
-        Assert.Single(scene.Find("BossTier").transform.Cast<Transform>());
     }
 
     [Fact]
