@@ -103,10 +103,11 @@ public class GameScene : IDisposable
     void BuildOffers(GameObject hud)
     {
         GameObject button = Node("OfferButton", hud);
+        GameObject screen = Node("BundleOfferScreen", hud);
         var popups = new List<UIBundleOfferPopup>();
         for (int i = 1; i <= 3; i++)
         {
-            GameObject node = Node("BundleOffer" + i, hud);
+            GameObject node = Node("BundleOffer" + i, screen);
             var popup = node.AddComponent<UIBundleOfferPopup>();
             popup.OfferDescriptionText = Label("Description", node);
             popup.OfferTimerText = Label("Timer", node);
@@ -171,7 +172,8 @@ public class GameScene : IDisposable
         Node("ExitBoss", fight).AddComponent<Button>().onClick.AddListener(manager.ExitBossLevel);
         Node("CloseBossComplete", complete).AddComponent<Button>().onClick.AddListener(manager.SkipBossCompleteSequence);
         Node("CloseBossFail", fail).AddComponent<Button>().onClick.AddListener(manager.CloseBossFailDialog);
-        menuScreens = new[] { (Menu.BossInit, intro), (Menu.BossActive, fight), (Menu.BossComplete, complete), (Menu.BossLevelFail, fail) };
+        menuScreens = new[] { (Menu.BossInit, intro), (Menu.BossActive, fight), (Menu.BossComplete, complete), (Menu.BossLevelFail, fail),
+            (Menu.BundleOffer, hud.transform.Find("BundleOfferScreen").gameObject) };
     }
 
     /// <summary>The backdrop's BG_place nodes, each with a skeleton whose clips end in _In, _Idle, _Out, _BossFight.</summary>

@@ -110,7 +110,7 @@ public static class Program
         var now = new List<(object key, string label, string value)>();
         foreach (Transform t in scene.Root.GetComponentsInChildren<Transform>(true))
         {
-            now.Add((t, t.name, t.gameObject.activeInHierarchy ? "shown" : "hidden"));
+            now.Add((t, t.name, t.gameObject.activeSelf ? "shown" : "hidden"));
             if (!t.gameObject.activeInHierarchy) continue;
             foreach (Text text in t.gameObject.GetComponents<Text>())
                 now.Add((text, t.parent.name + "." + t.name, '"' + text.text + '"'));
@@ -129,15 +129,12 @@ public static class Program
             PropertyInfo reactive = f.GetValue(owner)?.GetType().GetProperty("Value");
             if (reactive != null && !reactive.PropertyType.IsGenericType) now.Add((f, "player." + f.Name, Convert.ToString(reactive.GetValue(f.GetValue(owner)), CultureInfo.InvariantCulture)));
         }
-        var changed = new HashSet<object>();
+        // Each object tells of its own SetActive, so one hidden with its parent is told of once, at the parent.
         foreach (var (key, label, value) in now)
         {
             bool known = seen.TryGetValue(key, out string before);
             seen[key] = value;
             if (!print || before == value || (!known && key is Transform)) continue;
-            changed.Add(key);
-            // An object shown or hidden with its parent is told of once, at the parent.
-            if (key is Transform t && t.parent != null && changed.Contains(t.parent)) continue;
             Console.WriteLine(label + ": " + value);
         }
     }

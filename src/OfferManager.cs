@@ -112,9 +112,6 @@ public class OfferManager : MonoBehaviour
 
 	private void bindSetupFromAppStore(int i)
 	{
-		// Hidden until an old-price product is found in the store items, so a missing reference
-		// shows no strike-through price.
-		BundleOfferPopups[i].OldPrice.SetActive(false);
 		// Prices are read only after store product data has been fetched and a non-empty offer
 		// exists at this index; before that the store items would carry no price.
 		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(IAPs.ProductDataFetched, offerService.CurrentOfferData, (bool fetched, List<OfferData> od) => fetched && od.Count > i && od[i] != OfferData.EMPTY), (bool shouldSetupPrice) => shouldSetupPrice), delegate
@@ -273,6 +270,9 @@ public class OfferManager : MonoBehaviour
 	private void setupIAPFromAppStore(int i)
 	{
 		OfferData offerData = offerService.CurrentOfferData.Value[i];
+		// Hidden until an old-price product is found in the store items, so a missing reference
+		// shows no strike-through price.
+		BundleOfferPopups[i].OldPrice.SetActive(false);
 		IAPItem value;
 		if (IAPService.Items.TryGetValue(offerData.BundleID, out value))
 		{

@@ -11,6 +11,7 @@ public class RewardService {
     }
 
     [Inject] private PlayerData player;
+    [Inject] private GameSettings settings;
 
     public Subject<Given> RewardGiven = new Subject<Given>();
 
@@ -26,10 +27,10 @@ public class RewardService {
                 player.Gems.Value += (long)reward.Amount.ToDouble();
                 break;
             case RewardType.multiplyCoins:
-                player.Coins.Value *= reward.Amount;
+                player.Coins.Value += player.Coins.Value * (reward.Amount - 1) + settings.GoalMinCoins;
                 break;
             case RewardType.multiplyPrestigeLikes:
-                player.PrestigeLikes.Value *= reward.Amount;
+                player.PrestigeLikes.Value += player.PrestigeLikes.Value * (reward.Amount - 1) + settings.GoalMinLikes;
                 break;
         }
         RewardGiven.OnNext(new Given { Reward = reward, Source = source });

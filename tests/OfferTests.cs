@@ -35,8 +35,6 @@ public class OfferTests : SceneTest
         Assert.Equal("$9.99", Text("OldPriceText"));
         Assert.Equal("+10%", Text("BonusLikeBoost"));
         Assert.Equal("50", scene.Find("ExtraReward1").transform.GetChild(0).GetComponentInChildren<Text>().text);
-        player.Coins.Value = 500;
-        Assert.Equal("2K", scene.Find("ExtraReward2").transform.GetChild(0).GetComponentInChildren<Text>().text);
         Assert.Equal("Avatar_Bundle", scene.Find("MainReward").transform.GetChild(0).name);
         scene.Get<UIState>().OpenMenu(Menu.None);
         Assert.Equal(0, scene.Find("MainReward").transform.childCount);
@@ -55,6 +53,8 @@ public class OfferTests : SceneTest
         Assert.Empty(player.CurrentOfferIDs);
         Assert.False(scene.Find("OfferButton").activeSelf);
         Assert.Equal(Menu.None, scene.Get<UIState>().MenuOpen.Value);
+        offers.createOfferDatasForMultiple("funnyBundle", "Nightclub_1");
+        Assert.False(scene.Find("OldPrice").activeSelf);
     }
 
     [Fact]
@@ -71,6 +71,8 @@ public class OfferTests : SceneTest
     public void BuyingGrantsNothingUnpaidAndEndsTheOfferWhenPaid()
     {
         ReachLevel30();
+        player.Coins.Value = 500;
+        string shownCoins = scene.Find("ExtraReward2").transform.GetChild(0).GetComponentInChildren<Text>().text;
         var notes = new List<NotificationBanner>();
         scene.Get<UIState>().Notifications.Subscribe(notes.Add);
         scene.Find("Buy1").GetComponent<Button>().onClick.Invoke();
@@ -85,6 +87,8 @@ public class OfferTests : SceneTest
         finally { AppStore.AnswerPaid(false); }
         Assert.Equal("Purchase complete: Classy Bundle", notes.Single().Text);
         Assert.Contains("suit_classy_m", player.OwnedItems);
+        Assert.Equal(("2K", 500 + 2000), (shownCoins, player.Coins.Value.ToDouble()));
+        Assert.Equal(50, player.Gems.Value);
         Assert.Equal(Menu.None, scene.Get<UIState>().MenuOpen.Value);
         Assert.Equal(0, player.OfferTimer.Value);
         Assert.Equal(0, player.LastOfferBoughtPrestiges.Value);
