@@ -265,7 +265,6 @@ public class LevelManager : MonoBehaviour
         // Every call overwrites NextBoss, so the most recently textured boss item wins.
         player.NextBoss = boss;
 
-
         avatarRenderService.GetTextureForAvatarAsync(boss.avatar, null, tex =>
         {
             item.GetComponent<BossLevelItem>().SetupBossNameAndTexture(boss.avatar.DisplayName.Value, tex);
