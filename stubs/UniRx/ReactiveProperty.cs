@@ -60,9 +60,8 @@ namespace UniRx
 
     public struct CollectionAddEvent<T>
     {
-        public int Index { get; }
         public T Value { get; }
-        public CollectionAddEvent(int index, T value) { Index = index; Value = value; }
+        public CollectionAddEvent(T value) { Value = value; }
     }
 
     public class ReactiveCollection<T> : Collection<T>
@@ -71,7 +70,7 @@ namespace UniRx
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            added.OnNext(new CollectionAddEvent<T>(index, item));
+            added.OnNext(new CollectionAddEvent<T>(item));
         }
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => added;
     }
@@ -82,16 +81,13 @@ namespace UniRx
     public struct DictionaryAddEvent<TKey, TValue>
     {
         public TKey Key { get; }
-        public TValue Value { get; }
-        public DictionaryAddEvent(TKey key, TValue value) { Key = key; Value = value; }
+        public DictionaryAddEvent(TKey key) { Key = key; }
     }
 
     public struct DictionaryReplaceEvent<TKey, TValue>
     {
         public TKey Key { get; }
-        public TValue OldValue { get; }
-        public TValue NewValue { get; }
-        public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue) { Key = key; OldValue = oldValue; NewValue = newValue; }
+        public DictionaryReplaceEvent(TKey key) { Key = key; }
     }
 
     public class ReactiveDictionary<TKey, TValue>
@@ -105,16 +101,10 @@ namespace UniRx
             get => inner[key];
             set
             {
-                if (inner.TryGetValue(key, out TValue old))
-                {
-                    inner[key] = value;
-                    replaced.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key, old, value));
-                }
-                else
-                {
-                    inner[key] = value;
-                    added.OnNext(new DictionaryAddEvent<TKey, TValue>(key, value));
-                }
+                bool replacing = inner.ContainsKey(key);
+                inner[key] = value;
+                if (replacing) replaced.OnNext(new DictionaryReplaceEvent<TKey, TValue>(key));
+                else added.OnNext(new DictionaryAddEvent<TKey, TValue>(key));
             }
         }
 
