@@ -78,6 +78,9 @@ public class FollowersLeaderboardManager : MonoBehaviour
 	Dictionary<string, LeaderboardItem> LeaderboardItemsByPlayerId = new Dictionary<string, LeaderboardItem>();
 	Dictionary<string, LeaderboardItem> FriendLeaderboardItemsByPlayerId = new Dictionary<string, LeaderboardItem>();
 
+	// The running one-entry-per-frame builds; clearing a list stops its build.
+	IDisposable globalLeaderboardBuild, friendLeaderboardBuild;
+
 	GameObjectPool<LeaderboardItem> LeaderboardItemPool;
 	#endregion
 
@@ -219,13 +222,14 @@ public class FollowersLeaderboardManager : MonoBehaviour
 		// reopened; LastOrDefault keeps the subscription alive until every per-frame entry is
 		// placed.
 		LoadingGlobalLeaderboard.SetActive(false);
-		SetupLeaderboardEntries(ls, container)
+		globalLeaderboardBuild = SetupLeaderboardEntries(ls, container)
 			.LastOrDefault()
 			.Subscribe()
 			.AddTo(this);
 	}
 
 	void ClearGlobalLeaderboard(){
+		globalLeaderboardBuild?.Dispose();
 		// The separator is not pooled, so it is destroyed and nulled to let the next build create
 		// one.
 		if (globalLeaderboardSeparator != null){
@@ -279,7 +283,7 @@ public class FollowersLeaderboardManager : MonoBehaviour
 	void SetupFriendLeaderboard(List<LeaderboardEntry> ls, Transform container){
 		ClearFriendLeaderboard();
 		LoadingFriendLeaderboard.SetActive(false);
-		SetupFriendLeaderboardEntries(ls, container)
+		friendLeaderboardBuild = SetupFriendLeaderboardEntries(ls, container)
 			.LastOrDefault()
 			.Subscribe(_ => {
 				// Forced notify so the picture pipeline fires even when the value was already true
@@ -290,6 +294,7 @@ public class FollowersLeaderboardManager : MonoBehaviour
 	}
 
 	void ClearFriendLeaderboard(){
+		friendLeaderboardBuild?.Dispose();
 		// Early return when nothing is built, so logout and refresh can both call this freely.
 		if (FriendLeaderboardItemsByPlayerId.Values.Count() == 0)
 			return;

@@ -55,6 +55,7 @@ public class LeaderboardItem : MonoBehaviour
   private LeaderboardAvatarPopupManager leaderboardAvatarPopupManager;
   private GameObject countryFlag;
   private IDisposable playerNameBinding;
+  private Material profileMaterial;
 
   private void Awake()
   {
@@ -214,6 +215,10 @@ public class LeaderboardItem : MonoBehaviour
     Material mat = new Material(ProfileImage.material);
     mat.SetTexture("_MainTex", tex);
     ProfileImage.material = mat;
+    // The copy made by the last call is shown no more.
+    if (profileMaterial != null)
+      Destroy(profileMaterial);
+    profileMaterial = mat;
     FbImageNode.SetActive(true);
   }
 

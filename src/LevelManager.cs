@@ -73,6 +73,7 @@ public class LevelManager : MonoBehaviour
     private List<GameObject> currentTimeLineObjects = new List<GameObject>();
 
     private GameObject m_comment;
+    private Material m_tutorialBossMaterial;
 
     [Inject]
     private void Init()
@@ -278,6 +279,10 @@ public class LevelManager : MonoBehaviour
                 Material newMaterial = new Material(BossImage.material);
                 newMaterial.SetTexture("_MainTex", tex);
                 BossImage.material = newMaterial;
+                // The copy from the last boss texture is shown no more.
+                if (m_tutorialBossMaterial != null)
+                    Destroy(m_tutorialBossMaterial);
+                m_tutorialBossMaterial = newMaterial;
             }
         });
     }

@@ -205,7 +205,7 @@ public class OfferManager : MonoBehaviour
 		}).AddTo(this);
 		// After the welcome-back screen closes, waits half a second, then opens the offer half of
 		// the time if offers exist and no other menu is open.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.Delay(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(global::UniRx.Observable.DistinctUntilChanged(game.WelcomeBackActive)), (Pair<bool> p) => !p.Current), TimeSpan.FromSeconds(0.5)), offerService.CurrentOfferData, (Pair<bool> _, List<OfferData> od) => od), (List<OfferData> od) => od.Count > 0 && uIState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f), delegate
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.WithLatestFrom(global::UniRx.Observable.Delay(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(global::UniRx.Observable.DistinctUntilChanged(game.WelcomeBackActive)), (Pair<bool> p) => !p.Current), TimeSpan.FromSeconds(0.5)), offerService.CurrentOfferData, (Pair<bool> _, List<OfferData> od) => od), (List<OfferData> od) => od.Count > 0 && uIState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f), delegate
 		{
 			uIState.MenuOpen.Value = Menu.BundleOffer;
 		}).AddTo(this);
@@ -338,6 +338,7 @@ public class OfferManager : MonoBehaviour
 		{
 			EquippableItemData eid = allEquippableItemsFromAvatar[clothID];
 			avatarAssetManager.EquipAvatarItem(avatar, eid);
+			releaseOfferAvatar(i);
 			m_offerAvatar[i] = avatarAssetManager.GetNpcAvatar(avatar, true, "ui", 0, BundleOfferPopups[i].MainRewardNode, "Generic_Idle2", "Avatar_Bundle");
 		}
 	}
@@ -347,6 +348,7 @@ public class OfferManager : MonoBehaviour
 		if (m_offerAvatar[i] != null)
 		{
 			avatarAssetManager.ReleaseAvatar(m_offerAvatar[i]);
+			m_offerAvatar[i] = null;
 		}
 	}
 

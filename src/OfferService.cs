@@ -108,12 +108,12 @@ public class OfferService : IInitializable
         }
 
         // This copy guards the loop, because TryToAddOffer can zero the timer and clear
-        // CurrentOfferIDs while it runs.
+        // CurrentOfferIDs while it runs; the loop then stops, as the offer set has ended.
         var offerIDs = player.CurrentOfferIDs.ToList();
 
         if (offerIDs.Count > 0)
         {
-            for (int i = 0; i < offerIDs.Count; i++)
+            for (int i = 0; i < offerIDs.Count && OfferOn.Value; i++)
             {
                 if(!string.IsNullOrEmpty(offerIDs[i]))
                     TryToAddOffer(offerIDs[i]);

@@ -146,6 +146,11 @@ public class OfferTriggerTests : SceneTest
             ui.OpenMenu(Menu.None);
         }
         Assert.InRange(opened, 3, 27);
+        for (int i = 0; i < 20; i++)
+        {
+            scene.Get<OfferService>().createOfferDatasForMultiple(location: "Nightclub_1");
+            Assert.Equal(Menu.None, ui.MenuOpen.Value);
+        }
     }
 }
 

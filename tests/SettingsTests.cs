@@ -7,14 +7,14 @@ public class SettingsTests
     [Fact]
     public void PresentKeysOverrideAndAbsentKeysComeFromTheDefaults()
     {
-        var defaults = new GameSettings { CatDuration = 7, DisplayedFriendLeaderboardEntries = 9, Segments = new List<string> { "whales" } };
+        var defaults = new GameSettings { DebugBuild = true, CatDuration = 7, DisplayedFriendLeaderboardEntries = 9, Segments = new List<string> { "whales" } };
         var settings = GameSettings.JSONToSettings(new JSONObject(@"{
-            ""DebugBuild"": true, ""CatRewardMaxFollowers"": 300, ""CoinUpgradeInitialCost"": 2e120,
+            ""DebugBuild"": false, ""CatRewardMaxFollowers"": 300, ""CoinUpgradeInitialCost"": 2e120,
             ""DisplayedGlobalLeaderboardEntries"": 3, ""TimeServiceUrl"": ""http://localhost/time"",
             ""Segments"": { ""new"": 1, ""payer"": 2 }, ""XPromotedApps"": { ""ZA"": ""store"" },
             ""SkillDurations"": [ 1, 2, 3, 4 ], ""SkillTapMultipliers"": [ 2.5, 3 ] }"), defaults);
 
-        Assert.True(settings.IsDebug);
+        Assert.False(settings.IsDebug);
         Assert.Equal(300, settings.CatRewardMaxFollowers);
         Assert.True(settings.CoinUpgradeInitialCost > new BigDouble(1e119) * 10);
         Assert.Equal(3, settings.DisplayedGlobalLeaderboardEntries);

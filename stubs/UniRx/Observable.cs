@@ -36,6 +36,7 @@ namespace UniRx
         public static IObservable<IList<T>> Buffer<T>(this IObservable<T> source, int count) => Rx.Buffer(source, count);
         public static IObservable<TResult> SelectMany<T, TResult>(this IObservable<T> source, Func<T, IObservable<TResult>> selector) => Rx.SelectMany(source, selector);
         public static IObservable<TResult> Zip<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.Zip(first, second, selector);
+        public static IObservable<TResult> WithLatestFrom<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.WithLatestFrom(first, second, selector);
         public static IObservable<TResult> CombineLatest<T, TOther, TResult>(this IObservable<T> first, IObservable<TOther> second, Func<T, TOther, TResult> selector) => Rx.CombineLatest(first, second, selector);
         public static IObservable<TResult> CombineLatest<T1, T2, T3, TResult>(this IObservable<T1> first, IObservable<T2> second, IObservable<T3> third, Func<T1, T2, T3, TResult> selector) => Rx.CombineLatest(first, second, third, selector);
         public static IObservable<Pair<T>> Pairwise<T>(this IObservable<T> source) =>
