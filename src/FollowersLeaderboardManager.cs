@@ -119,7 +119,7 @@ public class FollowersLeaderboardManager : MonoBehaviour
 				(bool l, Dictionary<string, string> ids) => ids
 			),
 			facebook.ProfilePicTex,
-			(ids, profileTex) => new Tupl<Dictionary<string, string>, Texture>(ids, profileTex)
+			(ids, profileTex) => new { Ids = ids, ProfileTex = profileTex }
 		)
 			.Subscribe(t => SetupFBPictures(t.Ids, t.ProfileTex))
 			.AddTo(this);
