@@ -12,7 +12,7 @@ public class ParentMenuOpener:MonoBehaviour
     [Inject]
     private void Init()
     {
-        var menuSet = menus.Where(MenuExt.isParentMenu).ToSet();
+        var menuSet = menus.Where(MenuExt.isParentMenu).ToHashSet();
 
         // The object is active when the open parent menu is in the list, or the reverse when
         // activeWhenOpen is false.
