@@ -51,7 +51,7 @@ public class LeaderboardItem : MonoBehaviour
   private Sprite placeholderFBImageSprite;
   private Color placeholderFBImageColor;
 
-  private UIState uIState;
+  private UIState uiState;
   private LeaderboardAvatarPopupManager leaderboardAvatarPopupManager;
   private GameObject countryFlag;
   private IDisposable playerNameBinding;
@@ -71,7 +71,7 @@ public class LeaderboardItem : MonoBehaviour
   /// </summary>
   public void BindShowAvatarButton(UIState us, LeaderboardAvatarPopupManager lbapm)
   {
-    uIState = us;
+    uiState = us;
     leaderboardAvatarPopupManager = lbapm;
 
     ShowAvatarButton
@@ -82,7 +82,7 @@ public class LeaderboardItem : MonoBehaviour
           // assigned.
           leaderboardAvatarPopupManager.SetupForAvatar(leaderboardPlayerId);
 
-          uIState.OpenMenu(Menu.LeaderboardAvatar);
+          uiState.OpenMenu(Menu.LeaderboardAvatar);
         })
         .AddTo(this);
   }

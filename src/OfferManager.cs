@@ -27,7 +27,7 @@ public class OfferManager : MonoBehaviour
 	private PlayerData player;
 
 	[Inject]
-	private UIState uIState;
+	private UIState uiState;
 
 	[Inject]
 	private GameInstantiator instantiator;
@@ -125,9 +125,9 @@ public class OfferManager : MonoBehaviour
 		RXExt.SubscribeToActive(offerService.OfferOn, OfferMainHUDButton).AddTo(this);
 		// Closes the offer menu if the offer ends while it is open, so the player is not left on
 		// an expired offer.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(offerService.OfferOn, (bool offerOn) => !offerOn && uIState.MenuOpen.Value == Menu.BundleOffer), delegate
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(offerService.OfferOn, (bool offerOn) => !offerOn && uiState.MenuOpen.Value == Menu.BundleOffer), delegate
 		{
-			uIState.MenuOpen.Value = Menu.None;
+			uiState.MenuOpen.Value = Menu.None;
 		}).AddTo(this);
 		UnityUIComponentExtensions.SubscribeToText(global::UniRx.Observable.DistinctUntilChanged(global::UniRx.Observable.Select(player.OfferTimer, (float obj) => HudManager.formatSeconds(obj))), OfferTimerHUDText).AddTo(this);
 	}
@@ -170,13 +170,13 @@ public class OfferManager : MonoBehaviour
 
 	private void bindOfferAvatar(int i)
 	{
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Select(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(uIState.MenuOpen, offerService.CurrentOfferData, (Menu m, List<OfferData> od) => new xs<Menu, List<OfferData>>(m, od)), (xs<Menu, List<OfferData>> tuple) => tuple.m == Menu.BundleOffer && tuple.od.Count > i && !(tuple.od[i] == OfferData.EMPTY)), (xs<Menu, List<OfferData>> tuple) => tuple.od[i].getClothID(player.Avatar.gender)), delegate(string id)
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Select(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(uiState.MenuOpen, offerService.CurrentOfferData, (Menu m, List<OfferData> od) => new xs<Menu, List<OfferData>>(m, od)), (xs<Menu, List<OfferData>> tuple) => tuple.m == Menu.BundleOffer && tuple.od.Count > i && !(tuple.od[i] == OfferData.EMPTY)), (xs<Menu, List<OfferData>> tuple) => tuple.od[i].getClothID(player.Avatar.gender)), delegate(string id)
 		{
 			setupOfferAvatar(id, i);
 		}).AddTo(this);
 		// The preview avatar is released on every transition away from the bundle offer menu,
 		// whatever menu comes next.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(uIState.MenuOpen), (Pair<Menu> pw) => pw.Previous == Menu.BundleOffer), delegate
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(uiState.MenuOpen), (Pair<Menu> pw) => pw.Previous == Menu.BundleOffer), delegate
 		{
 			releaseOfferAvatar(i);
 		}).AddTo(this);
@@ -199,15 +199,15 @@ public class OfferManager : MonoBehaviour
 		// Opens the offer once, when the player reaches level 30 while offers exist and no menu is
 		// open. Skip(1) ignores the level value replayed on subscribe, so loading a save already
 		// at 30 does not trigger it; Take(1) stops it firing again.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Take(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> od) => od.Count > 0), global::UniRx.Observable.Where(global::UniRx.Observable.Skip(player.Level.LevelNumber, 1), (long l) => l == 30L), (List<OfferData> od, long _) => od), uIState.MenuOpen, (List<OfferData> od, Menu m) => m), (Menu m) => m == Menu.None), 1), delegate
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Take(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> od) => od.Count > 0), global::UniRx.Observable.Where(global::UniRx.Observable.Skip(player.Level.LevelNumber, 1), (long l) => l == 30L), (List<OfferData> od, long _) => od), uiState.MenuOpen, (List<OfferData> od, Menu m) => m), (Menu m) => m == Menu.None), 1), delegate
 		{
-			uIState.MenuOpen.Value = Menu.BundleOffer;
+			uiState.MenuOpen.Value = Menu.BundleOffer;
 		}).AddTo(this);
 		// After the welcome-back screen closes, waits half a second, then opens the offer half of
 		// the time if offers exist and no other menu is open.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.WithLatestFrom(global::UniRx.Observable.Delay(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(global::UniRx.Observable.DistinctUntilChanged(game.WelcomeBackActive)), (Pair<bool> p) => !p.Current), TimeSpan.FromSeconds(0.5)), offerService.CurrentOfferData, (Pair<bool> _, List<OfferData> od) => od), (List<OfferData> od) => od.Count > 0 && uIState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f), delegate
+		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.WithLatestFrom(global::UniRx.Observable.Delay(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(global::UniRx.Observable.DistinctUntilChanged(game.WelcomeBackActive)), (Pair<bool> p) => !p.Current), TimeSpan.FromSeconds(0.5)), offerService.CurrentOfferData, (Pair<bool> _, List<OfferData> od) => od), (List<OfferData> od) => od.Count > 0 && uiState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f), delegate
 		{
-			uIState.MenuOpen.Value = Menu.BundleOffer;
+			uiState.MenuOpen.Value = Menu.BundleOffer;
 		}).AddTo(this);
 	}
 
@@ -297,8 +297,8 @@ public class OfferManager : MonoBehaviour
 	{
 		// After a purchase: notify, close the menu, remove the extra reward objects, end the offer
 		// timer and record the prestige count at purchase time.
-		uIState.Notifications.OnNext(new NotificationBanner(loc.Text("IapNotification.Completed.Text", loc.Text(offerService.CurrentOfferData.Value[i].LocTitle, new object[0])), null));
-		uIState.MenuOpen.Value = Menu.None;
+		uiState.Notifications.OnNext(new NotificationBanner(loc.Text("IapNotification.Completed.Text", loc.Text(offerService.CurrentOfferData.Value[i].LocTitle, new object[0])), null));
+		uiState.MenuOpen.Value = Menu.None;
 		cleanUpOfferItems();
 		player.OfferTimer.Value = 0f;
 		player.LastOfferBoughtPrestiges.Value = player.PrestigesDone.Value;
