@@ -55,11 +55,11 @@ public class ParticleCollector : MonoBehaviour
     private void autoCollectParticles()
 	{
 		// Autocollect particles
-		int life1or0 = ps.GetParticles(m_particles);
+		int numParticles = ps.GetParticles(m_particles);
 
 		var collected = false;
 
-		for (int i = 0; i < life1or0; i++)
+		for (int i = 0; i < numParticles; i++)
 		{
 			ParticleSystem.Particle p = m_particles[i];
 
@@ -79,8 +79,8 @@ public class ParticleCollector : MonoBehaviour
 			uiState.ParticleEvent.OnNext(ParticleEventType.AUTOCOLLECT);
 		}
 
-		// Only the first life1or0 entries are live, so only they are written back.
-		ps.SetParticles(m_particles, life1or0);
+		// Only the first numParticles entries are live, so only they are written back.
+		ps.SetParticles(m_particles, numParticles);
 	}
 
 
