@@ -24,7 +24,7 @@ public class BossLevelItem : MonoBehaviour, LevelObject {
 
         // The button shows only while a boss level is available and this boss is fewer than 20
         // levels beyond the player's level, e.g. boss 45 at level 30.
-        player.Level.BossLevelAvailable.CombineLatest(player.Level.LevelNumber, (bla, l) => bla && level.Level - l < 20)
+        player.Level.BossLevelAvailable.CombineLatest(player.Level.LevelNumber, (bla, l) => bla && level.Level - l < GameSettings.BOSS_LEVEL_INTERVAL)
             .SubscribeToActive(Button.gameObject)
             .AddTo(this);
 

@@ -148,7 +148,7 @@ public class BossLevelManager : MonoBehaviour
 		// scaled by 0.00025 and capped at 1, so emission runs from 1 to 7 particles per second.
 		bossRunner.BossLevelData
 				.Select(bld => (bld.LikesToCompleteStage / settings.BossLevelDurationSeconds))
-				.Select(opponentLPS => BigDouble.Min(1.0, 0.00025000001187436278 * opponentLPS).ToFloat())
+				.Select(opponentLPS => BigDouble.Min(1.0, GameSettings.LIKESTREAM_PARTICLE_EMISSION_COEFFICIENT * opponentLPS).ToFloat())
 				.Subscribe(emissionFactor =>
 				{
 					var emissionModule = BossStream.emission;

@@ -47,7 +47,7 @@ public class BossRunner : IInitializable
 
     public void Initialize()
     {
-        if (levelRunner.CurrentData.Value.Level % 20 == 0)
+        if (levelRunner.CurrentData.Value.Level % GameSettings.BOSS_LEVEL_INTERVAL == 0)
         {
             // at the start of the game the first levelBoss is set up
             LevelBosses[(int)levelRunner.CurrentData.Value.Level] = socialPlatformService.GetNextBossByDifficulty(BossDifficulty.normal);
@@ -130,7 +130,7 @@ public class BossRunner : IInitializable
                 player.LifeTimeBossesBeat.Value++;
                 // At most six avatars are kept for prestige; later wins still count in the
                 // lifetime total but add no avatar.
-                if (player.PrestigeBosses.Count < 6)
+                if (player.PrestigeBosses.Count < GameSettings.PRESTIGE_BOSS_REQ)
                 {
                     player.PrestigeBosses.Add(CurrentBossAvatar.Value); // if the boss was passed the PrestigeBosses (that are used during the prestige) are accumulated
                 }
@@ -149,7 +149,7 @@ public class BossRunner : IInitializable
     private void bindNextLevelBosses()
     {
         var nextBossLevel = levelRunner.CurrentData
-            .Select(cd => (cd.Level - cd.Level % 20 + 20)) // the closest next and not-beaten boss level
+            .Select(cd => (cd.Level - cd.Level % GameSettings.BOSS_LEVEL_INTERVAL + GameSettings.BOSS_LEVEL_INTERVAL)) // the closest next and not-beaten boss level
             .Distinct();
 
         // Distinct means each boss level's data is produced only once per run.
@@ -157,13 +157,13 @@ public class BossRunner : IInitializable
             .Select(lvl => levelRunner.LevelDatas.Data(lvl)); // the level data of the next boss level
         NextNextBossLevelData = NextBossLevelData
             .Delay(TimeSpan.FromSeconds(1)) // to be sure we dont change the NextNextBossLevelData too early.
-            .Select(ld => levelRunner.LevelDatas.Data(ld.Level + 20));
+            .Select(ld => levelRunner.LevelDatas.Data(ld.Level + GameSettings.BOSS_LEVEL_INTERVAL));
 
         // The first value sets up the next boss at once; after that only level 20 is handled
         // directly, and every later boss is set up one loop ahead through the next-next stream.
         NextBossLevelData.Take(1)// setting up the boss for the first loop of levels
             .Merge(
-                NextBossLevelData.Skip(1).Where(ld => ld.Type == LevelType.boss && ld.Level == 20)) // this triggers the boss level on the first 20 level
+                NextBossLevelData.Skip(1).Where(ld => ld.Type == LevelType.boss && ld.Level == GameSettings.BOSS_LEVEL_INTERVAL)) // this triggers the boss level on the first 20 level
             .Merge(NextNextBossLevelData) // starts boss levels after level 20
             .Subscribe(ld => SetupLevelBoss(ld)).AddTo(root);
     }

@@ -347,7 +347,7 @@ public class LevelManager : MonoBehaviour
 
         //streaming starts
         game.TotalEarningsPerSecond.Where(eps => eps > Mathf.Epsilon)
-            .Select(eps => BigDouble.Min(1d, 0.00025f * eps).ToFloat())
+            .Select(eps => BigDouble.Min(1d, GameSettings.LIKESTREAM_PARTICLE_EMISSION_COEFFICIENT * eps).ToFloat())
             .Subscribe(emissionFactor =>
             {
                 var em = LikeStreamParticles.emission;
