@@ -81,7 +81,7 @@ public class BossLevelManager : MonoBehaviour
 					game.TotalEarningsPerSecond,
 					(LevelData bld, BigDouble lps) => bossRunner.getBossDifficulty(bld.LikesToCompleteStage, lps)
 					.ToString())
-					.Select(bld => { return "Boss: " + bld; })
+					.Select(difficulty => { return "Boss: " + difficulty; })
 					.SubscribeToText(DBGBossDifficultyText)
 					.AddTo(this);
 				}).AddTo(this);
@@ -154,7 +154,7 @@ public class BossLevelManager : MonoBehaviour
 					var emissionModule = BossStream.emission;
 
 					emissionModule.rateOverTime =
-					(ParticleSystem.MinMaxCurve)(1.0f + emissionFactor * 6.0f);
+					1.0f + emissionFactor * 6.0f;
 				}).AddTo(this);
 
 

@@ -50,14 +50,14 @@ public class BossRunner : IInitializable
         if (levelRunner.CurrentData.Value.Level % GameSettings.BOSS_LEVEL_INTERVAL == 0)
         {
             // at the start of the game the first levelBoss is set up
-            LevelBosses[(int)levelRunner.CurrentData.Value.Level] = socialPlatformService.GetNextBossByDifficulty(BossDifficulty.normal);
+            LevelBosses[levelRunner.CurrentData.Value.Level] = socialPlatformService.GetNextBossByDifficulty(BossDifficulty.normal);
         }
 
         // Each level change re-arms on the next stage activation and Switch drops the older one,
         // so a second stage in the same level still resets the timer to the full duration for boss
         // levels and to 0 otherwise.
         levelRunner.CurrentData
-            .Select(cd => levelRunner.StageActivated.Where(a => a).Select(cd2 => cd)) //switching observable for possibility of 2 stages in the same level (for making sure the boss timer is set up at every boss level)
+            .Select(cd => levelRunner.StageActivated.Where(a => a).Select(_ => cd)) //switching observable for possibility of 2 stages in the same level (for making sure the boss timer is set up at every boss level)
             .Switch()
             .Subscribe(cd => BossTimer.Value = cd.Type == LevelType.boss ? settings.BossLevelDurationSeconds : 0)
             .AddTo(root);
@@ -170,11 +170,10 @@ public class BossRunner : IInitializable
 
     private void SetupLevelBoss(LevelData ld)
     {
-        long lvl = ld.Level;
         var bossDiff = getBossDifficulty(ld.LikesToCompleteStage, game.TotalEarningsPerSecond.Value); // determines the boss difficulty from the required likes and the current earnings
         var boss = socialPlatformService.GetNextBossByDifficulty(bossDiff);
         //getting the next boss from the social platform with the determined boss difficulty
-        LevelBosses[lvl] = boss;
+        LevelBosses[ld.Level] = boss;
     }
 
     /// <summary>
@@ -196,13 +195,13 @@ public class BossRunner : IInitializable
     public BossDifficulty getBossDifficulty(BigDouble likeReq, BigDouble lps)
     {
         // Likes passive earnings bring in over one fight.
-        BigDouble x = lps * (long)settings.BossLevelDurationSeconds;
+        BigDouble x = lps * settings.BossLevelDurationSeconds;
         // Each threshold is that passive amount plus N taps per second of average tap likes over
         // the fight; with 30 s, 2 per tap and 10 lps, req3 = 3*30*2 + 300 = 480.
-        BigDouble req3 = (BigDouble)(3 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
-        BigDouble req9 = (BigDouble)(9 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
-        BigDouble req12 = (BigDouble)(12 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
-        BigDouble req18 = (BigDouble)(18 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        BigDouble req3 = (3 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        BigDouble req9 = (9 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        BigDouble req12 = (12 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
+        BigDouble req18 = (18 * settings.BossLevelDurationSeconds) * tappingService.AverageLikesFromTap + x;
 
         // Checked from the highest threshold down, so the first one exceeded gives the difficulty;
         // a requirement at or below req3 is veryEasy.

@@ -14,8 +14,8 @@ public class Camera_SetOrthoSize : MonoBehaviour
         Vector3 anchorPos = new Vector3(-7.6f, 0f, 7.6f);
         float doNotChange = 0.4522f;
         float startTime = Time.time;
-        float sizeX = (new Vector2(Screen.width, Screen.height)).x;
-        float sizeY = (new Vector2(Screen.width, Screen.height)).y;
+        float sizeX = Screen.width;
+        float sizeY = Screen.height;
 
         // Dividing by width over height makes the final size larger on narrower screens, so the
         // fixed scene extent still fits.

@@ -38,7 +38,7 @@ public class OfferResourceItem : MonoBehaviour
         // Shows the gain above the current balance plus the minimum. For example, 1000 coins with
         // multiplier 3 and GoalMinCoins 50 gives 1000*2+50 = 2050.
         player.Coins
-            .Select(m => m*(BigDouble)(multiplier-1) + settings.GoalMinCoins)
+            .Select(m => m*(multiplier-1) + settings.GoalMinCoins)
             .Select(reward => BigString.ToString(reward, 2))
             .DistinctUntilChanged()
             .SubscribeToText(DescText)
@@ -48,7 +48,7 @@ public class OfferResourceItem : MonoBehaviour
     private void bindPrestigeLikesText(float multiplier)
     {
         player.PrestigeLikes
-            .Select(p => p*(BigDouble)(multiplier-1) + settings.GoalMinLikes)
+            .Select(p => p*(multiplier-1) + settings.GoalMinLikes)
             .Select(reward => BigString.ToString(reward, 2))
             .DistinctUntilChanged()
             .SubscribeToText(DescText)
