@@ -74,19 +74,19 @@ public class OfferManager : MonoBehaviour
 	private void Start()
 	{
 		// One preview avatar slot per popup, filled only while the bundle offer menu is open.
-		m_offerAvatar = new OtherAvatarController[global::System.Linq.Enumerable.Count(BundleOfferPopups)];
-		for (int i = 0; i < global::System.Linq.Enumerable.Count(BundleOfferPopups); i++)
+		m_offerAvatar = new OtherAvatarController[BundleOfferPopups.Length];
+		for (int i = 0; i < BundleOfferPopups.Length; i++)
 		{
-			for (int j = 0; j < global::System.Linq.Enumerable.Count(BundleOfferPopups[i].ExtraRewardNodes); j++)
+			for (int j = 0; j < BundleOfferPopups[i].ExtraRewardNodes.Length; j++)
 			{
 				// Extra reward slots are keyed by popup index times that popup's node count plus
 				// slot index; with three nodes per popup, popup 1 slot 2 is key 5. This key must
 				// match the j + i * 3 used when creating extra rewards.
-				m_offerExtraResourceTransform[j + i * global::System.Linq.Enumerable.Count(BundleOfferPopups[i].ExtraRewardNodes)] = BundleOfferPopups[i].ExtraRewardNodes[j];
+				m_offerExtraResourceTransform[j + i * BundleOfferPopups[i].ExtraRewardNodes.Length] = BundleOfferPopups[i].ExtraRewardNodes[j];
 			}
 		}
 		bindOfferMainHUD();
-		for (int k = 0; k < global::System.Linq.Enumerable.Count(BundleOfferPopups); k++)
+		for (int k = 0; k < BundleOfferPopups.Length; k++)
 		{
 			bindBundleOffers(k);
 			bindSetupFromAppStore(k);
@@ -102,7 +102,7 @@ public class OfferManager : MonoBehaviour
 
 	private void bindBundleOffers(int i)
 	{
-		ObservableExtensions.Subscribe(offerService.CurrentOfferData, delegate(List<OfferData> cod)
+		offerService.CurrentOfferData.Subscribe(cod =>
 		{
 			// A popup is shown only when the offer list has an entry at its index; extra popups
 			// stay hidden.
@@ -114,84 +114,115 @@ public class OfferManager : MonoBehaviour
 	{
 		// Prices are read only after store product data has been fetched and a non-empty offer
 		// exists at this index; before that the store items would carry no price.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(IAPs.ProductDataFetched, offerService.CurrentOfferData, (bool fetched, List<OfferData> od) => fetched && od.Count > i && od[i] != OfferData.EMPTY), (bool shouldSetupPrice) => shouldSetupPrice), delegate
-		{
-			setupIAPFromAppStore(i);
-		}).AddTo(this);
+		IAPs.ProductDataFetched
+			.CombineLatest(offerService.CurrentOfferData, (fetched, od) => fetched && od.Count > i && od[i] != OfferData.EMPTY)
+			.Where(shouldSetupPrice => shouldSetupPrice)
+			.Subscribe(_ =>
+			{
+				setupIAPFromAppStore(i);
+			}).AddTo(this);
 	}
 
 	private void bindOfferMainHUD()
 	{
-		RXExt.SubscribeToActive(offerService.OfferOn, OfferMainHUDButton).AddTo(this);
+		offerService.OfferOn.SubscribeToActive(OfferMainHUDButton).AddTo(this);
 		// Closes the offer menu if the offer ends while it is open, so the player is not left on
 		// an expired offer.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(offerService.OfferOn, (bool offerOn) => !offerOn && uiState.MenuOpen.Value == Menu.BundleOffer), delegate
-		{
-			uiState.MenuOpen.Value = Menu.None;
-		}).AddTo(this);
-		UnityUIComponentExtensions.SubscribeToText(global::UniRx.Observable.DistinctUntilChanged(global::UniRx.Observable.Select(player.OfferTimer, (float obj) => HudManager.formatSeconds(obj))), OfferTimerHUDText).AddTo(this);
+		offerService.OfferOn
+			.Where(offerOn => !offerOn && uiState.MenuOpen.Value == Menu.BundleOffer)
+			.Subscribe(_ =>
+			{
+				uiState.MenuOpen.Value = Menu.None;
+			}).AddTo(this);
+		player.OfferTimer
+			.Select(seconds => HudManager.formatSeconds(seconds))
+			.DistinctUntilChanged()
+			.SubscribeToText(OfferTimerHUDText)
+			.AddTo(this);
 	}
 
 	private void bindOfferTimer(int i)
 	{
-		UnityUIComponentExtensions.SubscribeToText(global::UniRx.Observable.DistinctUntilChanged(global::UniRx.Observable.Select(player.OfferTimer, (float obj) => HudManager.formatSeconds(obj))), BundleOfferPopups[i].OfferTimerText).AddTo(this);
+		player.OfferTimer
+			.Select(seconds => HudManager.formatSeconds(seconds))
+			.DistinctUntilChanged()
+			.SubscribeToText(BundleOfferPopups[i].OfferTimerText)
+			.AddTo(this);
 	}
 
 	private void bindCreateOfferUIElements()
 	{
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> cod) => cod.Count > 0), delegate(List<OfferData> co)
-		{
-			createOfferUIElements(co);
-		}).AddTo(this);
+		offerService.CurrentOfferData
+			.Where(cod => cod.Count > 0)
+			.Subscribe(co =>
+			{
+				createOfferUIElements(co);
+			}).AddTo(this);
 	}
 
 	private void bindBuying(int i)
 	{
-		ObservableExtensions.Subscribe(UnityUIComponentExtensions.OnClickAsObservable(BundleOfferPopups[i].BuyButton), delegate
+		BundleOfferPopups[i].BuyButton.OnClickAsObservable().Subscribe(_ =>
 		{
 			buy(i);
 		}).AddTo(this);
 		// A purchase counts for this popup only when both the product ID and the cloth ID match
 		// its offer, so two offers sharing a bundle ID with different clothes are told apart. The
 		// cloth ID depends on the current avatar gender.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.Select(IAPs.IAPCompleted, (IAPTransactionState iapTrans) => iapTrans.Item).CombineLatest(offerService.CurrentOfferData, (IAPItem itm, List<OfferData> od) => od.Count > i && itm.ProductID == od[i].BundleID && itm.Reward.Parameter == od[i].getClothID(player.Avatar.gender)), (bool completed) => completed), delegate
-		{
-			currentOfferBought(i);
-		}).AddTo(this);
+		IAPs.IAPCompleted
+			.Select(iapTrans => iapTrans.Item)
+			.CombineLatest(offerService.CurrentOfferData, (itm, od) => od.Count > i && itm.ProductID == od[i].BundleID && itm.Reward.Parameter == od[i].getClothID(player.Avatar.gender))
+			.Where(completed => completed)
+			.Subscribe(_ =>
+			{
+				currentOfferBought(i);
+			}).AddTo(this);
 	}
 
 	private void bindOfferTexts(int i)
 	{
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> cod) => cod.Count > i && !(cod[i] == OfferData.EMPTY)), delegate(List<OfferData> cod)
-		{
-			setupOfferTexts(cod[i], i);
-		}).AddTo(this);
+		offerService.CurrentOfferData
+			.Where(cod => cod.Count > i && cod[i] != OfferData.EMPTY)
+			.Subscribe(cod =>
+			{
+				setupOfferTexts(cod[i], i);
+			}).AddTo(this);
 	}
 
 	private void bindOfferAvatar(int i)
 	{
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Select(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(uiState.MenuOpen, offerService.CurrentOfferData, (Menu m, List<OfferData> od) => new xs<Menu, List<OfferData>>(m, od)), (xs<Menu, List<OfferData>> tuple) => tuple.m == Menu.BundleOffer && tuple.od.Count > i && !(tuple.od[i] == OfferData.EMPTY)), (xs<Menu, List<OfferData>> tuple) => tuple.od[i].getClothID(player.Avatar.gender)), delegate(string id)
-		{
-			setupOfferAvatar(id, i);
-		}).AddTo(this);
+		uiState.MenuOpen
+			.CombineLatest(offerService.CurrentOfferData, (m, od) => new { m, od })
+			.Where(tuple => tuple.m == Menu.BundleOffer && tuple.od.Count > i && tuple.od[i] != OfferData.EMPTY)
+			.Select(tuple => tuple.od[i].getClothID(player.Avatar.gender))
+			.Subscribe(id =>
+			{
+				setupOfferAvatar(id, i);
+			}).AddTo(this);
 		// The preview avatar is released on every transition away from the bundle offer menu,
 		// whatever menu comes next.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(uiState.MenuOpen), (Pair<Menu> pw) => pw.Previous == Menu.BundleOffer), delegate
-		{
-			releaseOfferAvatar(i);
-		}).AddTo(this);
+		uiState.MenuOpen
+			.Pairwise()
+			.Where(pw => pw.Previous == Menu.BundleOffer)
+			.Subscribe(_ =>
+			{
+				releaseOfferAvatar(i);
+			}).AddTo(this);
 	}
 
 	private void bindOfferClothStars(int i)
 	{
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Select(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> od) => od.Count > i && !(od[i] == OfferData.EMPTY)), (List<OfferData> od) => od[i].getClothID(player.Avatar.gender)), delegate(string id)
-		{
-			Dictionary<string, EquippableItemData> allEquippableItemsFromAvatar = avatarAssetManager.GetAllEquippableItemsFromAvatar(player.Avatar);
-			if (allEquippableItemsFromAvatar.ContainsKey(id))
+		offerService.CurrentOfferData
+			.Where(od => od.Count > i && od[i] != OfferData.EMPTY)
+			.Select(od => od[i].getClothID(player.Avatar.gender))
+			.Subscribe(id =>
 			{
-				setupOfferStarsUI(allEquippableItemsFromAvatar[id], i);
-			}
-		}).AddTo(this);
+				Dictionary<string, EquippableItemData> allEquippableItemsFromAvatar = avatarAssetManager.GetAllEquippableItemsFromAvatar(player.Avatar);
+				if (allEquippableItemsFromAvatar.ContainsKey(id))
+				{
+					setupOfferStarsUI(allEquippableItemsFromAvatar[id], i);
+				}
+			}).AddTo(this);
 	}
 
 	private void bindAutoBundleOffer()
@@ -199,16 +230,29 @@ public class OfferManager : MonoBehaviour
 		// Opens the offer once, when the player reaches level 30 while offers exist and no menu is
 		// open. Skip(1) ignores the level value replayed on subscribe, so loading a save already
 		// at 30 does not trigger it; Take(1) stops it firing again.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Take(global::UniRx.Observable.Where(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.CombineLatest(global::UniRx.Observable.Where(offerService.CurrentOfferData, (List<OfferData> od) => od.Count > 0), global::UniRx.Observable.Where(global::UniRx.Observable.Skip(player.Level.LevelNumber, 1), (long l) => l == 30L), (List<OfferData> od, long _) => od), uiState.MenuOpen, (List<OfferData> od, Menu m) => m), (Menu m) => m == Menu.None), 1), delegate
-		{
-			uiState.MenuOpen.Value = Menu.BundleOffer;
-		}).AddTo(this);
+		offerService.CurrentOfferData
+			.Where(od => od.Count > 0)
+			.CombineLatest(player.Level.LevelNumber.Skip(1).Where(l => l == 30L), (od, _) => od)
+			.CombineLatest(uiState.MenuOpen, (od, m) => m)
+			.Where(m => m == Menu.None)
+			.Take(1)
+			.Subscribe(_ =>
+			{
+				uiState.MenuOpen.Value = Menu.BundleOffer;
+			}).AddTo(this);
 		// After the welcome-back screen closes, waits half a second, then opens the offer half of
 		// the time if offers exist and no other menu is open.
-		ObservableExtensions.Subscribe(global::UniRx.Observable.Where(global::UniRx.Observable.WithLatestFrom(global::UniRx.Observable.Delay(global::UniRx.Observable.Where(global::UniRx.Observable.Pairwise(global::UniRx.Observable.DistinctUntilChanged(game.WelcomeBackActive)), (Pair<bool> p) => !p.Current), TimeSpan.FromSeconds(0.5)), offerService.CurrentOfferData, (Pair<bool> _, List<OfferData> od) => od), (List<OfferData> od) => od.Count > 0 && uiState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f), delegate
-		{
-			uiState.MenuOpen.Value = Menu.BundleOffer;
-		}).AddTo(this);
+		game.WelcomeBackActive
+			.DistinctUntilChanged()
+			.Pairwise()
+			.Where(p => !p.Current)
+			.Delay(TimeSpan.FromSeconds(0.5))
+			.WithLatestFrom(offerService.CurrentOfferData, (_, od) => od)
+			.Where(od => od.Count > 0 && uiState.MenuOpen.Value == Menu.None && UnityEngine.Random.value < 0.5f)
+			.Subscribe(_ =>
+			{
+				uiState.MenuOpen.Value = Menu.BundleOffer;
+			}).AddTo(this);
 	}
 
 	private void setupOfferTexts(OfferData offer, int i)
@@ -219,51 +263,51 @@ public class OfferManager : MonoBehaviour
 	private void setupOfferStarsUI(EquippableItemData eid, int i)
 	{
 		List<ClothStars> clothesStarsForTags = clothStars.getClothesStarsForTags(eid.tags, false);
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int gymStars = 0;
+		int nightclubStars = 0;
+		int generalStars = 0;
 		foreach (ClothStars item in clothesStarsForTags)
 		{
 			if (item.Type == ClothStarsType.GymStars)
 			{
-				num += item.Amount;
+				gymStars += item.Amount;
 			}
 			else if (item.Type == ClothStarsType.NightclubStars)
 			{
-				num2 += item.Amount;
+				nightclubStars += item.Amount;
 			}
 			else
 			{
-				num3 += item.Amount;
+				generalStars += item.Amount;
 			}
 		}
-		BundleOfferPopups[i].NightClubBonus.SetActive(num2 > 0);
-		BundleOfferPopups[i].GymBonus.SetActive(num > 0);
-		BundleOfferPopups[i].LocationBonus.SetActive(num > 0 || num2 > 0);
+		BundleOfferPopups[i].NightClubBonus.SetActive(nightclubStars > 0);
+		BundleOfferPopups[i].GymBonus.SetActive(gymStars > 0);
+		BundleOfferPopups[i].LocationBonus.SetActive(gymStars > 0 || nightclubStars > 0);
 		// The location bonus shows the larger of the gym and nightclub star totals; with gym 3 and
 		// nightclub 5 it uses 5.
-		int num4 = ((num <= num2) ? num2 : num);
-		BundleOfferPopups[i].BonusLikeBoostText.gameObject.SetActive(num4 > 0);
+		int locationStars = ((gymStars <= nightclubStars) ? nightclubStars : gymStars);
+		BundleOfferPopups[i].BonusLikeBoostText.gameObject.SetActive(locationStars > 0);
 		// The like bonus multiplier is shown as a percentage gain; a bonus of 1.25 is displayed as
 		// "+25%".
-		BundleOfferPopups[i].GeneralLikeBoostText.text = "+" + Convert.ToInt32((clothStars.StarsToLikeBonus(num3) - 1f) * 100f).ToString() + "%";
-		BundleOfferPopups[i].BonusLikeBoostText.text = "+" + Convert.ToInt32((clothStars.StarsToLikeBonus(num4) - 1f) * 100f).ToString() + "%";
+		BundleOfferPopups[i].GeneralLikeBoostText.text = "+" + Convert.ToInt32((clothStars.StarsToLikeBonus(generalStars) - 1f) * 100f).ToString() + "%";
+		BundleOfferPopups[i].BonusLikeBoostText.text = "+" + Convert.ToInt32((clothStars.StarsToLikeBonus(locationStars) - 1f) * 100f).ToString() + "%";
 	}
 
 	private void buy(int i)
 	{
-		IAPItem value;
+		IAPItem item;
 		// Purchase is allowed only while the offer is on and the bundle is a known store item.
-		if (offerService.OfferOn.Value && IAPService.Items.TryGetValue(offerService.CurrentOfferData.Value[i].BundleID, out value))
+		if (offerService.OfferOn.Value && IAPService.Items.TryGetValue(offerService.CurrentOfferData.Value[i].BundleID, out item))
 		{
-			if (value.Reward.Type == RewardType.addToCloth)
+			if (item.Reward.Type == RewardType.addToCloth)
 			{
 				// Cloth rewards get the cloth ID for the avatar's current gender written into the
 				// shared store item before buying, and the completion check compares against that
 				// same value.
-				value.Reward.Parameter = offerService.CurrentOfferData.Value[i].getClothID(player.Avatar.gender);
+				item.Reward.Parameter = offerService.CurrentOfferData.Value[i].getClothID(player.Avatar.gender);
 			}
-			IAPs.BuyIAP(value, "offer");
+			IAPs.BuyIAP(item, "offer");
 		}
 	}
 
@@ -273,22 +317,22 @@ public class OfferManager : MonoBehaviour
 		// Hidden until an old-price product is found in the store items, so a missing reference
 		// shows no strike-through price.
 		BundleOfferPopups[i].OldPrice.SetActive(false);
-		IAPItem value;
-		if (IAPService.Items.TryGetValue(offerData.BundleID, out value))
+		IAPItem item;
+		if (IAPService.Items.TryGetValue(offerData.BundleID, out item))
 		{
-			Dictionary<string, string> dictionary = value.asDictionary();
-			if (dictionary.ContainsKey("Price"))
+			Dictionary<string, string> details = item.asDictionary();
+			if (details.ContainsKey("Price"))
 			{
-				BundleOfferPopups[i].OfferPriceText.text = dictionary["Price"];
+				BundleOfferPopups[i].OfferPriceText.text = details["Price"];
 			}
 		}
-		if (!string.IsNullOrEmpty(offerData.OldPriceBundleID) && IAPService.Items.TryGetValue(offerData.OldPriceBundleID, out value))
+		if (!string.IsNullOrEmpty(offerData.OldPriceBundleID) && IAPService.Items.TryGetValue(offerData.OldPriceBundleID, out item))
 		{
 			BundleOfferPopups[i].OldPrice.SetActive(true);
-			Dictionary<string, string> dictionary2 = value.asDictionary();
-			if (dictionary2.ContainsKey("Price"))
+			Dictionary<string, string> oldPriceDetails = item.asDictionary();
+			if (oldPriceDetails.ContainsKey("Price"))
 			{
-				BundleOfferPopups[i].OldPriceText.text = dictionary2["Price"];
+				BundleOfferPopups[i].OldPriceText.text = oldPriceDetails["Price"];
 			}
 		}
 	}
@@ -297,7 +341,7 @@ public class OfferManager : MonoBehaviour
 	{
 		// After a purchase: notify, close the menu, remove the extra reward objects, end the offer
 		// timer and record the prestige count at purchase time.
-		uiState.Notifications.OnNext(new NotificationBanner(loc.Text("IapNotification.Completed.Text", loc.Text(offerService.CurrentOfferData.Value[i].LocTitle, new object[0])), null));
+		uiState.Notifications.OnNext(new NotificationBanner(loc.Text("IapNotification.Completed.Text", loc.Text(offerService.CurrentOfferData.Value[i].LocTitle)), null));
 		uiState.MenuOpen.Value = Menu.None;
 		cleanUpOfferItems();
 		player.OfferTimer.Value = 0f;
@@ -311,12 +355,12 @@ public class OfferManager : MonoBehaviour
 		cleanUpOfferItems();
 		for (int i = 0; i < ods.Count; i++)
 		{
-			IAPItem value;
-			if (!(ods[i] == OfferData.EMPTY) && IAPService.Items.TryGetValue(ods[i].BundleID, out value))
+			IAPItem item;
+			if (ods[i] != OfferData.EMPTY && IAPService.Items.TryGetValue(ods[i].BundleID, out item))
 			{
-				for (int j = 0; j < value.ExtraRewards.Count; j++)
+				for (int j = 0; j < item.ExtraRewards.Count; j++)
 				{
-					Reward reward = value.ExtraRewards[j];
+					Reward reward = item.ExtraRewards[j];
 					if (reward.Type != RewardType.none)
 					{
 						// Extra rewards with no matching slot are skipped in
@@ -354,8 +398,8 @@ public class OfferManager : MonoBehaviour
 
 	private void createExtraOfferUIElements(Reward r, int pos)
 	{
-		Transform value;
-		if (!m_offerExtraResourceTransform.TryGetValue(pos, out value))
+		Transform slot;
+		if (!m_offerExtraResourceTransform.TryGetValue(pos, out slot))
 		{
 			return;
 		}
@@ -365,23 +409,23 @@ public class OfferManager : MonoBehaviour
 		{
 		case RewardType.addToGems:
 		{
-			GameObject gameObject2 = instantiateAndSetParent(GemRewardPrefab, value);
-			setupExtraOffer(gameObject2, r.Amount.ToString(), null);
-			m_offerObjects.Add(gameObject2);
+			GameObject rewardObject = instantiateAndSetParent(GemRewardPrefab, slot);
+			setupExtraOffer(rewardObject, r.Amount.ToString(), null);
+			m_offerObjects.Add(rewardObject);
 			break;
 		}
 		case RewardType.multiplyCoins:
 		{
-			GameObject gameObject3 = instantiateAndSetParent(CoinRewardPrefab, value);
-			setupExtraOffer(gameObject3, string.Empty, r);
-			m_offerObjects.Add(gameObject3);
+			GameObject rewardObject = instantiateAndSetParent(CoinRewardPrefab, slot);
+			setupExtraOffer(rewardObject, string.Empty, r);
+			m_offerObjects.Add(rewardObject);
 			break;
 		}
 		case RewardType.multiplyPrestigeLikes:
 		{
-			GameObject gameObject = instantiateAndSetParent(LikeRewardPrefab, value);
-			setupExtraOffer(gameObject, string.Empty, r);
-			m_offerObjects.Add(gameObject);
+			GameObject rewardObject = instantiateAndSetParent(LikeRewardPrefab, slot);
+			setupExtraOffer(rewardObject, string.Empty, r);
+			m_offerObjects.Add(rewardObject);
 			break;
 		}
 		}
@@ -389,24 +433,23 @@ public class OfferManager : MonoBehaviour
 
 	private void setupExtraOffer(GameObject g, string s, Reward reward = null)
 	{
-		OfferResourceItem component = g.GetComponent<OfferResourceItem>();
-		component.Setup(player, settings, s, reward);
+		g.GetComponent<OfferResourceItem>().Setup(player, settings, s, reward);
 	}
 
 	private GameObject instantiateAndSetParent(GameObject prefab, Transform t)
 	{
-		GameObject gameObject = instantiator.Instantiate(prefab);
+		GameObject instance = instantiator.Instantiate(prefab);
 		// Passing false keeps the prefab's local layout under the slot instead of preserving its
 		// world position.
-		gameObject.transform.SetParent(t, false);
-		return gameObject;
+		instance.transform.SetParent(t, false);
+		return instance;
 	}
 
 	private void cleanUpOfferItems()
 	{
 		for (int i = 0; i < m_offerObjects.Count; i++)
 		{
-			RXExt.DestroyAndNotify(m_offerObjects[i]);
+			m_offerObjects[i].DestroyAndNotify();
 		}
 		m_offerObjects.Clear();
 	}
